@@ -1,0 +1,17 @@
+using UnityEngine;
+using FC;
+using FC.IF;
+using FC.React;
+using FC.Net;
+using Newtonsoft.Json.Linq;
+
+public class LoginRewardVO : RewardBaseOldVO {
+    public int times;
+    public bool getted;
+
+    public bool isGold {
+        get {
+            return type == PropertyUtil.TypeRes && subtype == PropertyUtil.SubTypeGold;
+        }
+    }
+};
