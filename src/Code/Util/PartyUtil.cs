@@ -1,6 +1,5 @@
 using FC;
 using FC.DS;
-using FC.IF;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using FC;
 using FC.DS;
-using FC.IF;
 
 public static class PlayerInfoUtil
 {

@@ -1,5 +1,4 @@
 using FC;
-using FC.Web;
 using System;
 using System.Security.Cryptography;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using FC.State;
 using FC.UI;
-using FC.DownLoad;
 
 public class GameStateConnecting : FC.State.GameState
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using FC;
-using FC.IF;
-using FC.React;
 using FC.Net;
 using Newtonsoft.Json.Linq;
 
