@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using FC;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	// Boots the game in the test process, as the host does, against the server stand-in on a free loopback port.
+	public sealed class GameHarness : IDisposable
+	{
+		public readonly GameServer.Server server;
+		public readonly List<string> errors = new List<string>();
+		readonly string dir;
+
+		/// <param name="replies">pairs of command and reply JSON that this test's server answers.</param>
+		public GameHarness(params string[] replies)
+		{
+			dir = Directory.CreateTempSubdirectory("gametest").FullName;
+			for (int i = 0; i + 1 < replies.Length; i += 2) File.WriteAllText(Path.Combine(dir, replies[i] + ".json"), replies[i + 1]);
+			Engine.Reset();
+			Engine.persistentDataPath = dir;
+			UnityPlayer.Player.paced = false;
+			UnityEngine.Debug.toConsole = false;
+			UnityEngine.Debug.onLog += OnLog;
+			server = new GameServer.Server(0, new[] { dir });
+			server.Start();
+		}
+
+		void OnLog(LogType type, string text)
+		{
+			if (type != LogType.Log && type != LogType.Warning) errors.Add(text);
+		}
+
+		/// <summary>Starts AppMgr, points it at this test's server and runs until the login reply is handled.</summary>
+		public void Boot()
+		{
+			GameStateLoading.Reset();
+			new GameObject("AppMgr").AddComponent<AppMgr>();
+			Facade.Instance.apiEndPoint.url = server.url;
+			RunUntil(() => server.requests.Contains("login") && Facade.Instance.apiEndPoint.pending == 0);
+		}
+
+		public void RunUntil(Func<bool> done, float seconds = 10f)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException("condition not met");
+				Engine.Step(UnityPlayer.Player.FrameTime);
+				Thread.Sleep(1);
+			}
+		}
+
+		public void Dispose()
+		{
+			UnityEngine.Debug.onLog -= OnLog;
+			server.Stop();
+			Engine.Reset();
+			Directory.Delete(dir, true);
+		}
+	}
+}
