@@ -245,7 +245,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly && !f.FieldType.IsValueType) continue;
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly && !f.FieldType.IsValueType) continue;
 					object value = f.GetValue(from);
 					if (Copyable(f.FieldType, value, map, out object copied)) f.SetValue(to, copied);
 				}
@@ -313,7 +313,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		internal bool enabledSelf = true;
-		internal bool awoken, started, enabledCalled;
+		internal bool awoken, started;
 		public bool enabled
 		{
 			get { return enabledSelf; }
