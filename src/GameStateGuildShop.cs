@@ -2,7 +2,6 @@ using UnityEngine;
 
 using FC;
 using FC.UI;
-using FC.Data;
 using FC.State;
 
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FC;
-using FC.Data;
 using FC.State;
 using FC.UI;
 

@@ -54,7 +54,7 @@ private JObject data_;    public const string StateName = "summonAnimation";    
     //当堆栈中的page走出返回时执行
     protected override void OnLeave()
     {
-        Time.timeScale = 1;
+        UnityEngine.Time.timeScale = 1;
         PopScreen();
 		UnloadScene( "summon" );
     }
@@ -95,7 +95,7 @@ private JObject data_;    public const string StateName = "summonAnimation";    
                 1);
 
             yield return Coroutines.Run(sc.PlayAnimation("Gacha_FX",0.5f));
-            Time.timeScale = 1;
+            UnityEngine.Time.timeScale = 1;
             yield return new WaitForSeconds(0.5f);
             if (
                 null != figure &&
@@ -107,7 +107,7 @@ private JObject data_;    public const string StateName = "summonAnimation";    
 
         yield return new WaitForSeconds(0.1f);
 
-        Time.timeScale = 1;
+        UnityEngine.Time.timeScale = 1;
         isEffect = false;
         if (figureList.Count > 1)
         {
@@ -127,7 +127,7 @@ private JObject data_;    public const string StateName = "summonAnimation";    
     {
         if (isEffect)
         {
-            Time.timeScale = 10;
+            UnityEngine.Time.timeScale = 10;
 
         }
     }

@@ -195,13 +195,25 @@ namespace UnityEngine
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		public float speed { get; set; } = 1f;
 		public string currentState { get; private set; }
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { currentState = stateName; }
+		float playTime_;
+		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { currentState = stateName; playTime_ = Time.time - normalizedTime; }
+		public void Rebind() { playTime_ = Time.time; }
+		/// <summary>Every clip lasts 1 second: normalizedTime is the time since Play times speed.</summary>
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(currentState, (Time.time - playTime_) * speed); }
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters.Remove(name); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		readonly string name_;
+		public AnimatorStateInfo(string name, float normalizedTime) { name_ = name; this.normalizedTime = normalizedTime; }
+		public float normalizedTime { get; }
+		public bool IsName(string name) { return name == name_; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }

@@ -9,6 +9,23 @@ public static class GDSUtil
 		get { return Facade.Instance.dataStoreManager.GetValue("gds", string.Empty) as JObject; }
 	}
 
+	static JObject gdsVOSource_;
+	static GDS_VO gdsVO_;
+
+	public static GDS_VO gdsVO
+	{
+		get
+		{
+			JObject g = gds;
+			if (gdsVO_ == null || g != gdsVOSource_)
+			{
+				gdsVOSource_ = g;
+				gdsVO_ = g != null ? g.ToObject<GDS_VO>() : new GDS_VO();
+			}
+			return gdsVO_;
+		}
+	}
+
 	public static int gds_GetLevelMaxCard()
 	{
 		JToken row = gds?.SelectToken("level[?(@.level == " + PlayerInfoUtil.level + ")]");
@@ -19,6 +36,41 @@ public static class GDSUtil
 	{
 		JToken row = gds?.SelectToken("card[?(@.baseId == " + cardId + ")]");
 		return row == null ? null : row.ToObject<GDS_CardVO>();
+	}
+
+	public static bool IsHaveCostData(GDS_Cost[] data)
+	{
+		return data != null && data.Length > 0;
+	}
+
+	public static DeckItemVO GetCard(string cardId)
+	{
+		int id;
+		return int.TryParse(cardId, out id) ? gds_GetCard(id) : null;
+	}
+
+	public static GDS_SkillEffect getSkillEffect(string effectId)
+	{
+		JArray rows = gds?["skillEffect"] as JArray;
+		if (rows == null) return null;
+		foreach (JToken row in rows)
+		{
+			if ((string)row["effectId"] == effectId) return row.ToObject<GDS_SkillEffect>();
+		}
+		return null;
+	}
+
+	public static System.Collections.Generic.List<ComboItemVO> GetComboListByCardID(int baseId)
+	{
+		System.Collections.Generic.List<ComboItemVO> list = new System.Collections.Generic.List<ComboItemVO>();
+		JArray rows = gds?["combo"] as JArray;
+		if (rows == null) return list;
+		foreach (JToken row in rows)
+		{
+			ComboItemVO combo = row.ToObject<ComboItemVO>();
+			if (combo.cards != null && System.Array.IndexOf(combo.cards, baseId) >= 0) list.Add(combo);
+		}
+		return list;
 	}
 }
 

@@ -2,6 +2,7 @@
 public class DeckItemVO
 {
 	public int gid;
+	public string name;
 	public int baseId;
 	public int star;
 	public int HP;

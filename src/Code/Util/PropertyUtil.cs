@@ -157,6 +157,8 @@ public static class PropertyUtil {
 	public const int mistoryBox             = 13;
 	public const int crestItemID          	= 14;
 	public const int pointResetItemID       = 17;
+
+	public enum ItemSubType { MINIGAMEITEM = miniGameTokenID }
 	
 	public const int TypeItem = 1;	// 道具类型
 	public const int TypeCard = 2;	// 卡牌类型

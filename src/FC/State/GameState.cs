@@ -1,7 +1,9 @@
+using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using FC.DS;
 using FC.Net;
+using FC.Scene;
 using FC.UI;
 
 namespace FC.State
@@ -77,6 +79,8 @@ namespace FC.State
 		public DataStoreClass<T> CreateDataStoreClass<T>(string id) where T : class, new() { return Facade.Instance.dataStoreManager.CreateDataStoreClass<T>(id); }
 		public void DeleteDataStore(string id) { Facade.Instance.dataStoreManager.DeleteDataStore(id); }
 		public void SendEvent(string evt, object arg) { Facade.Instance.emitter.Emit<object>(evt, arg); }
+		public IEnumerator LoadScene(string name, Action<SceneController> onStart) { return SceneController.Load(name, onStart); }
+		public void UnloadScene(string name) { SceneController.Unload(name); }
 
 		UIScreen OwnScreen(int group, string name)
 		{

@@ -116,6 +116,15 @@ namespace FC.UI
 					BuildChildren(go.AddComponent(NodeType(c, typeof(UINode))) as UINode, c);
 				}
 			}
+			JArray components = json["components"] as JArray;
+			if (components != null)
+			{
+				foreach (JToken c in components)
+				{
+					System.Type t = typeof(UINode).Assembly.GetType("FC.UI." + c) ?? typeof(UINode).Assembly.GetType((string)c);
+					if (t != null) node.gameObject.AddComponent(t); else Debug.LogError("unknown component " + c);
+				}
+			}
 			JToken value = json["value"];
 			if (value != null) node.SetData(value is JValue v ? v.Value : value);
 		}

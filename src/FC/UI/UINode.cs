@@ -24,9 +24,40 @@ namespace FC.UI
 			set { parent_ = value; }
 		}
 
+		public int frameLayer
+		{
+			get { UINode p = parent; return (p != null ? p.frameLayer : 0) + layer; }
+		}
+
+		public Vector2 frameSize
+		{
+			get { return new Vector2(size.x * scaleSize.x, size.y * scaleSize.y); }
+		}
+
+		Vector2 framePosition
+		{
+			get { UINode p = parent; return (p != null ? p.framePosition : Vector2.zero) + position; }
+		}
+
 		public virtual void SetData(object value)
 		{
 			data = value;
+		}
+
+		public void SetTargetSize(Vector2 target)
+		{
+			size = target;
+		}
+
+		public Vector3 UIToWorldPoint(Vector2 offset, Vector2 anchor)
+		{
+			Vector2 f = frameSize;
+			return framePosition + offset + new Vector2(f.x * anchor.x, f.y * anchor.y);
+		}
+
+		public Vector2 WorldToUIPoint(Vector3 world)
+		{
+			return (Vector2)world - framePosition;
 		}
 
 		public T GetUINode<T>(string name) where T : UINode
@@ -117,7 +148,11 @@ namespace FC.UI
 
 		public UINode refObject
 		{
-			get { return refObject_ != null ? refObject_ : this; }
+			get
+			{
+				if (refObject_ == null && transform.childCount > 0) refObject_ = transform.GetChild(0).GetComponent<UINode>();
+				return refObject_ != null ? refObject_ : this;
+			}
 			set { refObject_ = value; }
 		}
 	}

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ZENLANIX;
-using ZENLANIX.UI;
-using ZENLANIX.State;
+using FC;
+using FC.UI;
+using FC.State;
 using Newtonsoft.Json.Linq;
 using System.Text;
 
@@ -65,16 +65,16 @@ public class GameStateFaction : GameState
 		elfNode = screen.GetUINode ("Elf");
 
 		DataLinkFaction link = DataLinkFaction.Link (humanNode, DataStoreFactions, "[0]");
-		link.actions.On<FactionInfo>("selectFaction", new ZENLANIX.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
 
 		link = DataLinkFaction.Link (dwarfNode, DataStoreFactions, "[1]");
-		link.actions.On<FactionInfo>("selectFaction", new ZENLANIX.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
 
 		link = DataLinkFaction.Link (hobbitNode, DataStoreFactions, "[2]");
-		link.actions.On<FactionInfo>("selectFaction", new ZENLANIX.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
 
 		link = DataLinkFaction.Link (elfNode, DataStoreFactions, "[3]");
-		link.actions.On<FactionInfo>("selectFaction", new ZENLANIX.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
 	}
 
 	void OnSelect(FactionInfo info)

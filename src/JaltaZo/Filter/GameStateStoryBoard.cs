@@ -1,8 +1,8 @@
 using UnityEngine;
 
-using ZENLANIX;
-using ZENLANIX.UI;
-using ZENLANIX.State;
+using FC;
+using FC.UI;
+using FC.State;
 using Newtonsoft.Json.Linq;
 using System.Text;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX;
-using ZENLANIX.UI;
+using FC;
+using FC.UI;
 
 public class CrestEmblemDataLink : UIDataLink
 {
@@ -12,7 +12,7 @@ public class CrestEmblemDataLink : UIDataLink
 		emblemData = data as GDS_CrestEmblem;
 		if (emblemData == null)
 		{
-			ZENLANIX.Debug.LogWarning("shit! the guildEmblemData is null..from CrestEmblemDataLink!!");
+			FC.Debug.LogWarning("shit! the guildEmblemData is null..from CrestEmblemDataLink!!");
 			return;
 		}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX;
-using ZENLANIX.UI;
+using FC;
+using FC.UI;
 
 public class CrestShapeDataLink : UIDataLink
 {
@@ -12,7 +12,7 @@ public class CrestShapeDataLink : UIDataLink
 		shapeData= data as GDS_CrestShape;
 		if (shapeData == null) 
 		{
-			ZENLANIX.Debug.LogWarning("shit! the guildShapeData is null..from CrestShapeDataLink!!");
+			FC.Debug.LogWarning("shit! the guildShapeData is null..from CrestShapeDataLink!!");
 			return;
 		}
 

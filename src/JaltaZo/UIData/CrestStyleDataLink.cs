@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX;
-using ZENLANIX.UI;
+using FC;
+using FC.UI;
 
 public class CrestStyleDataLink : UIDataLink
 {
@@ -12,7 +12,7 @@ public class CrestStyleDataLink : UIDataLink
 		styleData= data as GDS_CrestStyle;
 		if (styleData == null) 
 		{
-			ZENLANIX.Debug.LogWarning("shit! the guildStyleData is null..from CrestStyleDataLink!!");
+			FC.Debug.LogWarning("shit! the guildStyleData is null..from CrestStyleDataLink!!");
 			return;
 		}
 		

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using ZENLANIX;
-using ZENLANIX.UI;
+using FC;
+using FC.UI;
 
 public class UIFTEDragArrow : MonoBehaviour 
 {

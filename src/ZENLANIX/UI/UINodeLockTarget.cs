@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX;
-using ZENLANIX.UI;
+using FC;
+using FC.UI;
 
 public class UINodeLockTarget : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using FC.DS;
 using FC.UI;
-using FC.Utils;
 using Newtonsoft.Json.Linq;
 
 public class BossItemLink : UIDataLink 

@@ -7,7 +7,6 @@ using FC.State;
 using FC.Net;
 using FC.DS;
 using FC;
-using Holoville.HOTween.Plugins;
 
 using Newtonsoft.Json.Linq;
 

@@ -6,7 +6,6 @@ using FC.DownLoad;
 using FC.State;
 using FC.UI;
 using FC;
-using RENNOTO;
 
 public class DownloadData
 {

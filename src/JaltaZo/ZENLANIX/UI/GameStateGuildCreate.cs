@@ -1,9 +1,9 @@
 using System;
 using UnityEngine;
 
-using ZENLANIX;
-using ZENLANIX.UI;
-using ZENLANIX.State;
+using FC;
+using FC.UI;
+using FC.State;
 using Newtonsoft.Json.Linq;
 using System.Text;
 
@@ -37,7 +37,7 @@ class GameStateGuildCreate : GameState
 		guildData = data as GuildVO;
 		if (guildData == null)
 		{
-			ZENLANIX.Debug.LogWarning("The guildData is null! Cann't enter GuildCreate!");
+			FC.Debug.LogWarning("The guildData is null! Cann't enter GuildCreate!");
 			PopState();
 		}
 
@@ -146,7 +146,7 @@ class GameStateGuildCreate : GameState
 			return;
 		}
 
-		ZENLANIX.Net.Request createGuildRequest = GameState.GetRequest ("createGuild");
+		FC.Net.Request createGuildRequest = GameState.GetRequest ("createGuild");
 		createGuildRequest.AddData ("name", createInfo.name);
 		createGuildRequest.AddData ("description", createInfo.desc);
 		createGuildRequest.AddData ("type", createInfo.joinType);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FC;
 using FC.UI;
 using FC.State;
-using FC.Data;
 
 public class GameStateGuildSummonBoss : GameState
 {

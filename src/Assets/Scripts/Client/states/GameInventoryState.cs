@@ -5,7 +5,6 @@ using FC;
 using FC.UI;
 using FC.DS;
 using FC.Net;
-using FC.Data;
 using FC.State;
 
 public class GameInventoryState : GameState

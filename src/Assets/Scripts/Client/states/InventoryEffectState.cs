@@ -2,13 +2,9 @@ using UnityEngine;
 using Newtonsoft.Json.Linq;
 using FC;
 using FC.State;
-using FC.Data;
 using FC.Net;
 using FC.UI;
-using FC.Service.RMS;
-using FC.Sharing;
 using FC.DS;
-using FC.Sound;
 
 public class InventoryEffectState: GameState {
 	public const string StateName = "inventoryeffect";

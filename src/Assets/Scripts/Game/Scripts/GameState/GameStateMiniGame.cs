@@ -3,7 +3,7 @@ using FC.DS;
 using FC.Net;
 using FC.State;
 using FC.UI;
-using RENNOTO;
+using FC.DownLoad;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;

@@ -3,15 +3,10 @@ using System;
 using System.Collections.Generic;
 using FC.UI;
 using FC.State;
-using FC.EventSystem; 
 using FC.DS;
-using FC.Action;
 using FC.Net;
 using PrivetorLab.Util;
-using PrivetorSdk;
-using DeckInfoTools;
 using Newtonsoft.Json.Linq;
-using DG.Tweening;
 
 internal class GameStatePlayerInfo : GameState
 {

@@ -1,6 +1,5 @@
 using FC;
 using FC.UI;
-using RENNOTO;
 using System;
 using System.Collections;
 using System.Collections.Generic;

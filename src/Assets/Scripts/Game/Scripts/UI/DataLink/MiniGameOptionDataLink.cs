@@ -3,7 +3,6 @@ using FC.UI;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using RENNOTO;
 using UnityEngine;
 
 public class MiniGameOptionDataLink : UIDataListLink

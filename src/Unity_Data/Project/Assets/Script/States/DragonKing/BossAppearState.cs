@@ -3,12 +3,8 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using FC.UI;
 using FC.State;
-using FC.Star;
 using FC.DS;
-using FC.Utils;
-using FC.Action;
 using FC.Net;
-using DeckInfoTools;
 
 public class BossAppearState : GameState
 {

@@ -57,7 +57,7 @@ public class ChromeApBpDataLink : UIDataLink
 
     }
 
-    public static ChromeApBpDataLink Link(UINode go, string dsID, string path, bool showCountDownLabel)
+    public static ChromeApBpDataLink Link(UINode go, string dsID, string path, bool showCountDownLabel = false)
     {
         ChromeApBpDataLink linkComp = go.GetComponent<ChromeApBpDataLink>();
         if (linkComp == null)

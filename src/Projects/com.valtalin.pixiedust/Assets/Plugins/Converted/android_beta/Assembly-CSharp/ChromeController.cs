@@ -4,7 +4,6 @@ using FC;
 using FC.UI;
 using FC.Scene;
 using FC.DS;
-using FC.Graph;
 
 public class ChromeController : UIDataLink
 {

@@ -275,7 +275,7 @@ class GameStateChrome: GameState
             return;
         }
 
-        if (Time.realtimeSinceStartup - m_updateSeedTime < 90f)
+        if (UnityEngine.Time.realtimeSinceStartup - m_updateSeedTime < 90f)
         {
             return;
         }
@@ -290,7 +290,7 @@ class GameStateChrome: GameState
             }
         }
 	
-        m_updateSeedTime = Time.realtimeSinceStartup;
+        m_updateSeedTime = UnityEngine.Time.realtimeSinceStartup;
 
         Request request = GetRequest("updateSeed");
         request.needRetry = false;

@@ -1,0 +1,7 @@
+namespace PrivetorLab.Core
+{
+	public interface IActionHandler
+	{
+		void handleAction(string action, object data, object sender);
+	}
+}
