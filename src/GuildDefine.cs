@@ -120,6 +120,7 @@ public class GuildEventItemDataLink : UIDataLink
     void setContent(UILabel label)
     {
         if (eventData == null) return;
+        eventData = new GuildEvent { type = eventData.type, actor = eventData.actor == null ? null : (string[])eventData.actor.Clone(), create = eventData.create };
 
         string txt = string.Empty;
         string key = string.Empty;

@@ -35,6 +35,7 @@ public class AppMgr : MonoBehaviour
 
 	void Start()
 	{
+		EscapeResponseManager.CreateInstance();
 		GameState.ActiveState(GameStateLoading.StateName);
 		GameState.GotoState(GameStateLogin.StateName, config.Value<string>("account"));
 	}

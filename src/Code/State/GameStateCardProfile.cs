@@ -12,7 +12,7 @@ public class GameStateCardProfile
 		CardProfileData data = new CardProfileData();
 		data.item = cardData as DeckItemVO;
 		GameState.PushState(StateName, data);
-		if (withFte) Facade.Instance.emitter.Emit<object>("FTE_Event_Msg", "BeginCardProfile");
+		if (withFte) Facade.Instance.emitter.Emit<object>(GameStateFTE.FTE_Event, "BeginCardProfile");
 	}
 
 	public static void ShowCardProfile_Goto(CardProfileData data)

@@ -31,7 +31,10 @@ public class GameStateLogin : GameState
 		world = data.Value<string>("world");
 		account = data.Value<string>("account") ?? account;
 		PlayerInfoUtil.OnLoginIn();
-		GotoState("chrome");
+		if (!((GameStateFTE)GetState(GameStateFTE.StateName)).ProcessBrokenFTE())
+		{
+			GotoState("chrome");
+		}
 		return true;
 	}
 }

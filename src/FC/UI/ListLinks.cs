@@ -44,6 +44,7 @@ namespace FC.UI
 			UICustomListLink link = node.GetComponent<UICustomListLink>();
 			if (link == null) link = node.gameObject.AddComponent<UICustomListLink>();
 			link.customType = typeof(T);
+			link.actions.Clear();
 			link.dataStoreID = dsId;
 			link.dataPath = path;
 			link.Sync();
