@@ -58,6 +58,22 @@ namespace FC.DownLoad
 			File.WriteAllBytes(path, task.Result);
 		}
 
+		static GameObject prefabs_;
+
+		// A cached view JSON is a prefab: its node tree, kept under an inactive holder like an asset.
+		static GameObject Prefab(string name, string view)
+		{
+			if (prefabs_ == null)
+			{
+				prefabs_ = new GameObject("OTAPrefabs");
+				prefabs_.SetActive(false);
+				Object.DontDestroyOnLoad(prefabs_);
+			}
+			GameObject go = UI.ScreensManager.CreateNode(name, view).gameObject;
+			go.transform.SetParent(prefabs_.transform, false);
+			return go;
+		}
+
 		public IEnumerator Load<T>(string name, string variant, Node<T> result)
 		{
 			yield return null;
@@ -69,6 +85,7 @@ namespace FC.DownLoad
 			}
 			object asset;
 			if (typeof(T) == typeof(TextAsset)) asset = new TextAsset(File.ReadAllText(path)) { name = name };
+			else if (typeof(T) == typeof(GameObject) && File.ReadAllText(path).TrimStart().StartsWith("{")) asset = Prefab(name, File.ReadAllText(path));
 			else asset = Resources.Load(name, typeof(T) == typeof(object) ? typeof(UnityEngine.Object) : typeof(T));
 			if (asset is GameObject go && go.GetComponent<UI.UINode>() == null) go.AddComponent<UI.UINode>();
 			if (asset is T t) result.data = t;

@@ -37,6 +37,15 @@ namespace FC.UI
 			return screen;
 		}
 
+		// A node tree from view text (an OTA prefab).
+		public static UINode CreateNode(string name, string view)
+		{
+			JObject json = JObject.Parse(view);
+			UINode node = new GameObject(name).AddComponent(NodeType(json, typeof(UINode))) as UINode;
+			BuildChildren(node, json);
+			return node;
+		}
+
 		public void PushScreen(UIScreen screen, int group)
 		{
 			shown_.Remove(screen);
@@ -121,7 +130,7 @@ namespace FC.UI
 			{
 				foreach (JToken c in components)
 				{
-					System.Type t = typeof(UINode).Assembly.GetType("FC.UI." + c) ?? typeof(UINode).Assembly.GetType((string)c);
+					System.Type t = typeof(UINode).Assembly.GetType("FC.UI." + c) ?? typeof(UINode).Assembly.GetType((string)c) ?? typeof(Component).Assembly.GetType("UnityEngine." + c);
 					if (t != null) node.gameObject.AddComponent(t); else Debug.LogError("unknown component " + c);
 				}
 			}
