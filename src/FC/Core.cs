@@ -101,7 +101,6 @@ namespace FC
 
 	public static class Debug
 	{
-		public static void Log(object message) { UnityEngine.Debug.Log(message); }
 		public static void Log(string format, params object[] args)
 		{
 			UnityEngine.Debug.Log(args == null || args.Length == 0 ? format : string.Format(format, args));

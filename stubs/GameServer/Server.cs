@@ -26,12 +26,11 @@ namespace GameServer
 		private readonly List<string> requests_ = new List<string>();
 		private readonly List<JObject> bodies_ = new List<JObject>();
 		private HttpListener listener_;
-		private Thread thread_;
 
 		public Server(int port, IEnumerable<string> dataDirs)
 		{
 			this.port = port;
-			foreach (string d in dataDirs ?? new string[0])
+			foreach (string d in dataDirs)
 				this.dataDirs.Add(Path.GetFullPath(d));
 			if (!this.dataDirs.Contains(defaultDataDir))
 				this.dataDirs.Add(defaultDataDir);
@@ -49,25 +48,20 @@ namespace GameServer
 			listener_ = new HttpListener();
 			listener_.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener_.Start();
-			thread_ = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
-			thread_.Start();
+			new Thread(Loop) { IsBackground = true, Name = "GameServer" }.Start();
 		}
 
 		public void Stop()
 		{
-			if (listener_ == null)
-				return;
 			listener_.Close();
-			listener_ = null;
 		}
 
 		private void Loop()
 		{
-			HttpListener listener = listener_;
-			while (listener.IsListening)
+			while (listener_.IsListening)
 			{
 				HttpListenerContext ctx;
-				try { ctx = listener.GetContext(); }
+				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
 				try { Handle(ctx); }
 				catch (Exception e) { Console.WriteLine("GameServer error: " + e.Message); ctx.Response.StatusCode = 500; }

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal static readonly List<Object> pendingDestroy = new List<Object>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-		static readonly List<KeyValuePair<float, Object>> timedDestroy = new List<KeyValuePair<float, Object>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
 		/// <summary>The folder Resources.Load reads.</summary>
@@ -23,7 +22,6 @@ namespace UnityEngine
 		/// <summary>The folder PlayerPrefs and Application.persistentDataPath use.</summary>
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPlayer");
 		public static bool quitRequested;
-		public static event Action onQuit;
 
 		internal class InvokeEntry
 		{
@@ -46,12 +44,6 @@ namespace UnityEngine
 
 		public static IEnumerable<GameObject> rootObjects { get { return roots.Where(g => !g.destroyed).ToList(); } }
 
-		/// <summary>Runs frames for the given seconds of game time.</summary>
-		public static void Run(float seconds, float dt = 1f / 30f)
-		{
-			for (float t = 0; t < seconds && !quitRequested; t += dt) Step(dt);
-		}
-
 		public static void Step(float dt = 1f / 30f)
 		{
 			Time.Advance(dt);
@@ -68,16 +60,10 @@ namespace UnityEngine
 			foreach (InvokeEntry e in invokes.ToArray())
 			{
 				if (e.time > Time.time || !invokes.Contains(e)) continue;
-				if (e.repeat > 0) e.time += e.repeat; else invokes.Remove(e);
+				e.time += e.repeat;
 				if (e.owner) Invoke(e.owner, e.method, null, false);
 			}
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && Runs(mb)) Invoke(mb, "LateUpdate", null, false);
-			foreach (var pair in timedDestroy.ToArray())
-			{
-				if (pair.Key > Time.time) continue;
-				timedDestroy.Remove(pair);
-				Object.Destroy(pair.Value);
-			}
 			foreach (Object o in pendingDestroy.ToArray()) DestroyNow(o);
 			pendingDestroy.Clear();
 			Input.EndFrame();
@@ -91,16 +77,9 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			coroutines.Clear();
 			invokes.Clear();
-			timedDestroy.Clear();
 			quitRequested = false;
 			Time.Reset();
 			PlayerPrefs.Reload();
-		}
-
-		public static void Quit()
-		{
-			quitRequested = true;
-			onQuit?.Invoke();
 		}
 
 		static bool Runs(MonoBehaviour mb) { return !mb.destroyed && mb.enabledSelf && mb.gameObject.activeInHierarchy; }
@@ -140,7 +119,7 @@ namespace UnityEngine
 					else if (b.enabledSelf && b is MonoBehaviour mb)
 					{
 						Invoke(mb, "OnDisable", null, false);
-						StopCoroutines(mb, null);
+						StopCoroutines(mb);
 					}
 				}
 			}
@@ -152,8 +131,6 @@ namespace UnityEngine
 			all.Add(go);
 			foreach (Transform child in go.transform.children.ToArray()) Gather(child.gameObject, all);
 		}
-
-		internal static void DestroyLater(Object obj, float t) { timedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, obj)); }
 
 		internal static void DestroyNow(Object obj)
 		{
@@ -182,7 +159,7 @@ namespace UnityEngine
 			if (c.destroyed) return;
 			if (c is MonoBehaviour mb)
 			{
-				StopCoroutines(mb, null);
+				StopCoroutines(mb);
 				invokes.RemoveAll(i => i.owner == mb);
 				if (mb.awoken) Invoke(mb, "OnDestroy", null, false);
 			}
@@ -231,11 +208,11 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in coroutines)
 			{
-				if (co.owner == owner && (routine == null || co.stack.Contains(routine))) co.stopped = true;
+				if (co.owner == owner) co.stopped = true;
 			}
 		}
 
@@ -253,10 +230,6 @@ namespace UnityEngine
 				{
 					if (!inner.done && !inner.stopped) return;
 				}
-				else if (wait is CustomYieldInstruction cy)
-				{
-					if (cy.keepWaiting) return;
-				}
 				co.waitFor = null;
 				IEnumerator top = co.stack.Peek();
 				bool more;
@@ -270,7 +243,7 @@ namespace UnityEngine
 				}
 				object current = top.Current;
 				if (current is WaitForSeconds w) co.until = Time.time + w.seconds;
-				if (current is Coroutine || current is WaitForSeconds || current is CustomYieldInstruction) { co.waitFor = current; continue; }
+				if (current is Coroutine || current is WaitForSeconds) { co.waitFor = current; continue; }
 				if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
 				return;
 			}
@@ -297,16 +270,5 @@ namespace UnityEngine
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
 	}
 }

@@ -15,11 +15,9 @@ namespace UnityEngine
 		static int nextId;
 		readonly int instanceId = ++nextId;
 		internal bool destroyed;
-		internal bool destroyPending;
 		string name_;
 
 		public virtual string name { get { return name_; } set { name_ = value; } }
-		public int GetInstanceID() { return instanceId; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
@@ -35,14 +33,6 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static Object Instantiate(Object original) { return Instantiate(original, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			T o = Instantiate(original);
-			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go != null) go.transform.position = position;
-			return o;
-		}
 		public static Object Instantiate(Object original, Transform parent)
 		{
 			if (original is GameObject go) return GameObject.Clone(go, parent);
@@ -55,29 +45,22 @@ namespace UnityEngine
 			return original;
 		}
 
-		public static void Destroy(Object obj, float t = 0f)
+		public static void Destroy(Object obj)
 		{
-			if (!obj) return;
-			if (t > 0f) { Engine.DestroyLater(obj, t); return; }
-			obj.destroyPending = true;
-			Engine.pendingDestroy.Add(obj);
+			if (obj) Engine.pendingDestroy.Add(obj);
 		}
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) { }
 
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type)
+		public static Object FindObjectOfType(Type type)
 		{
-			var found = new List<Object>();
 			foreach (GameObject go in Engine.AllObjects())
 			{
 				if (!go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (Component c in go.components) if (type.IsInstanceOfType(c)) found.Add(c);
+				if (type.IsInstanceOfType(go)) return go;
+				foreach (Component c in go.components) if (type.IsInstanceOfType(c)) return c;
 			}
-			return found.ToArray();
+			return null;
 		}
 	}
 
@@ -87,11 +70,7 @@ namespace UnityEngine
 		internal bool isAsset;
 		bool activeSelf_ = true;
 
-		public GameObject() : this("New Game Object") { }
-		public GameObject(string name, params Type[] types) : this(name, false)
-		{
-			foreach (Type t in types) AddComponent(t);
-		}
+		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -101,10 +80,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
-		public int layer { get; set; }
-		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string t) { return tag == t; }
 		public bool activeSelf { get { return activeSelf_; } }
 		public bool activeInHierarchy
 		{
@@ -131,7 +106,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -156,7 +130,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -169,29 +142,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 			}
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public static GameObject Find(string path)
-		{
-			string[] parts = path.TrimStart('/').Split('/');
-			foreach (GameObject go in Engine.AllObjects())
-			{
-				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
-				Transform t = go.transform;
-				bool match = true;
-				for (int i = parts.Length - 2; i >= 0 && match; i--)
-				{
-					t = t.parent;
-					match = t != null && t.name == parts[i];
-				}
-				if (match) return go;
-			}
-			return null;
 		}
 
 		internal static GameObject Clone(GameObject original, Transform parent)
@@ -213,7 +163,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject original, Dictionary<Object, Object> map)
 		{
-			var copy = new GameObject(original.name, true) { isAsset = false, layer = original.layer, tag = original.tag };
+			var copy = new GameObject(original.name, true) { isAsset = false };
 			copy.activeSelf_ = original.activeSelf_;
 			map[original] = copy;
 			map[original.transform] = copy.transform;
@@ -291,22 +241,14 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			gameObject.SendMessage(methodName, value, options);
-		}
-		public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.BroadcastMessage(methodName, value, options);
 		}
 	}
 
@@ -328,26 +270,14 @@ namespace UnityEngine
 				}
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledSelf && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName)
-		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, 0);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -373,7 +303,6 @@ namespace UnityEngine
 			if (worldPositionStays) position = world;
 			if (was != gameObject.activeInHierarchy) Engine.ActivationChanged(gameObject, !was);
 		}
-		public Transform root { get { Transform t = this; while (t.parent_ != null) t = t.parent_; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string path)
@@ -386,13 +315,7 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parent_) if (t == p) return true; return false; }
-		public int GetSiblingIndex() { return parent_ == null ? 0 : parent_.children.IndexOf(this); }
-		public void SetSiblingIndex(int i) { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(Math.Min(i, parent_.children.Count), this); } }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
+		public void SetAsLastSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Add(this); } }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public Vector3 position
@@ -405,10 +328,6 @@ namespace UnityEngine
 			get { return parent_ == null ? localEulerAngles : parent_.eulerAngles + localEulerAngles; }
 			set { localEulerAngles = parent_ == null ? value : value - parent_.eulerAngles; }
 		}
-		public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
-		public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
-		public Vector3 lossyScale { get { return localScale; } }
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 target)
 		{
 			Vector3 d = target - position;
@@ -416,7 +335,5 @@ namespace UnityEngine
 			float pitch = -Mathf.Atan2(d.y, Mathf.Sqrt(d.x * d.x + d.z * d.z)) * Mathf.Rad2Deg;
 			eulerAngles = new Vector3(pitch, yaw, 0f);
 		}
-		public void Translate(Vector3 v) { localPosition += v; }
-		public void Rotate(Vector3 euler) { localEulerAngles += euler; }
 	}
 }

@@ -217,7 +217,7 @@ namespace UnityPlayer
 					case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
 					case "click": Click(words[1]); Engine.Step(FrameTime); break;
 					case "type": Type(words[1], rest(2)); Engine.Step(FrameTime); break;
-					case "key": Input.Press(words[1] == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Step(FrameTime); break;
+					case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Step(FrameTime); break;
 					case "dump": Console.Write(Dump(words.Count > 1 ? words[1] : null)); break;
 					case "call": Console.WriteLine("=> " + Format(Call(words[1], words.Skip(2).ToArray()) ?? "null")); break;
 					case "quit": return false;

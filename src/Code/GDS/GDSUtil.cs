@@ -9,21 +9,9 @@ public static class GDSUtil
 		get { return Facade.Instance.dataStoreManager.GetValue("gds", string.Empty) as JObject; }
 	}
 
-	static JObject gdsVOSource_;
-	static GDS_VO gdsVO_;
-
 	public static GDS_VO gdsVO
 	{
-		get
-		{
-			JObject g = gds;
-			if (gdsVO_ == null || g != gdsVOSource_)
-			{
-				gdsVOSource_ = g;
-				gdsVO_ = g != null ? g.ToObject<GDS_VO>() : new GDS_VO();
-			}
-			return gdsVO_;
-		}
+		get { return gds?.ToObject<GDS_VO>() ?? new GDS_VO(); }
 	}
 
 	public static int gds_GetLevelMaxCard()

@@ -9,6 +9,5 @@ public class GDS_Cost
 // A row of the static table gds "skillEffect": the icon of a battle buff.
 public class GDS_SkillEffect
 {
-	public string effectId;
 	public string effectImg;
 }

@@ -13,7 +13,6 @@ public class ConfirmDialogeData
 	}
 
 	public string description;
-	public string title;
 	public ButtonFlag buttonFlag;
 	public ConfirmCallBack confirmCallBack;
 	public bool locked;
@@ -22,7 +21,6 @@ public class ConfirmDialogeData
 	public ConfirmDialogeData(string description, string title = "", ButtonFlag buttonFlag = ButtonFlag.OK, ConfirmCallBack confirmCallBack = null, bool locked = false, int prices = 0)
 	{
 		this.description = description;
-		this.title = title;
 		this.buttonFlag = buttonFlag;
 		this.confirmCallBack = confirmCallBack;
 		this.locked = locked;
@@ -51,7 +49,6 @@ public class UseItemConfirmingData
 	public int count;
 	public bool useNow;
 	public ConfirmCallBack confirmCallBack;
-	public UserItemType type;
 	public bool bForceConfirm;
 
 	// useNow: the prompt uses the item itself (a refill); otherwise the caller's own request spends it.
@@ -62,6 +59,5 @@ public class UseItemConfirmingData
 		this.count = count;
 		this.useNow = useNow;
 		this.confirmCallBack = confirmCallBack;
-		this.type = type;
 	}
 }

@@ -18,7 +18,6 @@ public class GameStateMenu : GameState
 		public string methodName;
 		public MenuCallback callback;
 		public bool disable;
-		public bool highlight;
 	}
 
 	public class MenuData
@@ -28,7 +27,7 @@ public class GameStateMenu : GameState
 
 		public void AddMenuItem(string id, string textKey, string methodName = null, MenuCallback callback = null, bool disable = false, bool highlight = false)
 		{
-			items.Add(new MenuDataItem { id = id, textKey = textKey, methodName = methodName, callback = callback, disable = disable, highlight = highlight });
+			items.Add(new MenuDataItem { id = id, textKey = textKey, methodName = methodName, callback = callback, disable = disable });
 		}
 	}
 

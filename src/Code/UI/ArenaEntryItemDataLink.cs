@@ -10,7 +10,7 @@ public class ArenaEntryItemDataLink : UIDataLink
 	{
 		ArenaEntranceData entry = data as ArenaEntranceData;
 		UINode node = GetComponent<UINode>();
-		if (entry == null || node == null) return;
+		if (entry == null) return;
 		smallArenaID = entry.smallArenaID;
 		node.GetUINode("ArenaName").SetData(entry.arenaName);
 		node.GetUINode("PlayerCount").SetData(entry.playerCount);
@@ -21,8 +21,7 @@ public class ArenaEntryItemDataLink : UIDataLink
 
 	public void EnableSelectedMask(bool enable)
 	{
-		UINode node = GetComponent<UINode>();
-		if (node != null) node.GetUINode("SelectedMask").gameObject.SetActive(enable);
+		GetComponent<UINode>().GetUINode("SelectedMask").gameObject.SetActive(enable);
 	}
 
 	void OnClick(GameObject go)

@@ -10,7 +10,7 @@ public class ArenaRivalItemDataLink : UIDataLink
 	{
 		rival_ = data as ArenaRivalItemVO;
 		UINode node = GetComponent<UINode>();
-		if (rival_ == null || node == null) return;
+		if (rival_ == null) return;
 		node.GetUINode("RivalName").SetData(rival_.name);
 		node.GetUINode("RivalLevel").SetData(rival_.level);
 		node.GetUINode("RivalMight").SetData(rival_.points);

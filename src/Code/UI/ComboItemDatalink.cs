@@ -10,7 +10,6 @@ public class ComboItemDatalink : UIDataLink
 	public override void OnDataChanged(object data)
 	{
 		UINode node = GetComponent<UINode>();
-		if (node == null) return;
 		node.click = canClick;
 		ComboItemVO combo = data as ComboItemVO;
 		JObject o = data as JObject;

@@ -9,13 +9,7 @@ public class CommonItemDataLink : UIDataLink
 
 	public static CommonItemDataLink Link(UINode node, string dsId, string path, bool showName = true)
 	{
-		CommonItemDataLink link = node.GetComponent<CommonItemDataLink>();
-		if (link == null) link = node.gameObject.AddComponent<CommonItemDataLink>();
-		link.showName_ = showName;
-		link.dataStoreID = dsId;
-		link.dataPath = path;
-		link.Sync();
-		return link;
+		return Bind<CommonItemDataLink>(node, dsId, path, l => l.showName_ = showName);
 	}
 
 	public void ShowBg(bool show)
@@ -51,13 +45,7 @@ public class CommonItemListDataLink : UIDataListLink
 
 	public static CommonItemListDataLink Link(UINode list, string dsId, string path, bool showName)
 	{
-		CommonItemListDataLink link = list.GetComponent<CommonItemListDataLink>();
-		if (link == null) link = list.gameObject.AddComponent<CommonItemListDataLink>();
-		link.showName_ = showName;
-		link.dataStoreID = dsId;
-		link.dataPath = path;
-		link.Sync();
-		return link;
+		return Bind<CommonItemListDataLink>(list, dsId, path, l => l.showName_ = showName);
 	}
 
 	public override void LinkListItem(UINode item, int index)

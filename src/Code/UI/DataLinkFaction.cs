@@ -7,14 +7,7 @@ public class DataLinkFaction : UIDataLink
 
 	public static DataLinkFaction Link(UINode node, string ds, string path)
 	{
-		DataLinkFaction link = node.GetComponent<DataLinkFaction>();
-		if (link == null)
-			link = node.gameObject.AddComponent<DataLinkFaction>();
-		link.dataStoreID = ds;
-		link.dataPath = path;
-		UIEventListener.Get(node.gameObject).onClick = link.OnClickFaction;
-		link.Sync();
-		return link;
+		return Bind<DataLinkFaction>(node, ds, path, l => UIEventListener.Get(node.gameObject).onClick = l.OnClickFaction);
 	}
 
 	public override void OnDataChanged(object data)

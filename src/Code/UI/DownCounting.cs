@@ -27,7 +27,7 @@ public class DownCounting : MonoBehaviour
 		{
 			elapsed_ -= 1f;
 			timeSecs_--;
-			if (updateHandler != null) updateHandler(this, new SimpleEventArgs(timeSecs_));
+			if (updateHandler != null) updateHandler(this, new SimpleEventArgs());
 		}
 	}
 
@@ -53,10 +53,4 @@ public class DownCounting : MonoBehaviour
 
 public class SimpleEventArgs : System.EventArgs
 {
-	public object data;
-
-	public SimpleEventArgs(object data)
-	{
-		this.data = data;
-	}
 }

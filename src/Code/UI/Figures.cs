@@ -6,13 +6,9 @@ using UnityEngine;
 // Base of the card picture links: finds the card in the bound data and shows its art path on the node.
 public class DataLinkPortraitBase : UIDataLink
 {
-	public object cardData { get; private set; }
-
 	public override void OnDataChanged(object data)
 	{
-		cardData = data;
-		UINode node = GetComponent<UINode>();
-		if (node != null) node.SetData(data != null ? ArtPath(data) : string.Empty);
+		GetComponent<UINode>().SetData(data != null ? ArtPath(data) : string.Empty);
 	}
 
 	protected virtual string ArtPath(object data)
@@ -30,27 +26,13 @@ public class DataLinkPortraitBase : UIDataLink
 		if (o["extra"] is JObject) o = (JObject)o["extra"];
 		return Util.ParseInt(o["baseId"] ?? o["cardId"] ?? o["id"]);
 	}
-
-	protected static T Bind<T>(UINode node, string dsID, string path) where T : UIDataLink
-	{
-		T link = node.GetComponent<T>();
-		if (link == null) link = node.gameObject.AddComponent<T>();
-		link.dataStoreID = dsID;
-		link.dataPath = path;
-		return link;
-	}
 }
 
 public class UIDataLinkPortrait : DataLinkPortraitBase
 {
-	public int frame = -1;
-
 	public static UIDataLinkPortrait Link(UINode node, string dsID, string path, int frame = -1)
 	{
-		UIDataLinkPortrait link = Bind<UIDataLinkPortrait>(node, dsID, path);
-		link.frame = frame;
-		link.Sync();
-		return link;
+		return Bind<UIDataLinkPortrait>(node, dsID, path, l => { });
 	}
 }
 
@@ -65,9 +47,7 @@ public class UIDataLinkPortraitAD : DataLinkPortraitBase
 
 	public static UIDataLinkPortraitAD Link(UINode node, string dsID, string path)
 	{
-		UIDataLinkPortraitAD link = Bind<UIDataLinkPortraitAD>(node, dsID, path);
-		link.Sync();
-		return link;
+		return Bind<UIDataLinkPortraitAD>(node, dsID, path, l => { });
 	}
 }
 
@@ -83,9 +63,7 @@ public class UIDataLinkPicture : DataLinkPortraitBase
 
 	public static UIDataLinkPicture Link(UINode node, string dsID, string path)
 	{
-		UIDataLinkPicture link = Bind<UIDataLinkPicture>(node, dsID, path);
-		link.Sync();
-		return link;
+		return Bind<UIDataLinkPicture>(node, dsID, path, l => { });
 	}
 }
 
@@ -114,10 +92,7 @@ public class UIDataLinkFigure : DataLinkPortraitBase
 
 	public static UIDataLinkFigure Link(UINode node, string dsID, string path)
 	{
-		UIDataLinkFigure link = Bind<UIDataLinkFigure>(node, dsID, path);
-		link.actions.Clear();
-		link.Sync();
-		return link;
+		return Bind<UIDataLinkFigure>(node, dsID, path, l => l.actions.Clear());
 	}
 }
 
@@ -126,44 +101,31 @@ public class UIDataLinkFigureEx : UIDataLinkFigure
 {
 	public static UIDataLinkFigureEx Link(UINode node, string dsID, string path, float scale)
 	{
-		UIDataLinkFigureEx link = Bind<UIDataLinkFigureEx>(node, dsID, path);
 		node.scaleSize = new Vector2(scale, scale);
-		link.actions.Clear();
-		link.Sync();
-		return link;
+		return Bind<UIDataLinkFigureEx>(node, dsID, path, l => l.actions.Clear());
 	}
 }
 
 // A card figure standing in a 3D scene; a click gives the bound data to onClick.
 public class BattleFigure : UIDataLink
 {
-	public Camera sceneCamera;
-	public float animSpeed = 1f;
-	public bool idle = true;
-	public bool shadow;
-	public string figurePath { get; private set; }
-	public object cardData { get; private set; }
+	object cardData_;
 	FC.Action<object> onClick_;
 
 	public override void OnDataChanged(object data)
 	{
-		cardData = data;
-		figurePath = data != null ? "ArtOTA/Figure/" + DataLinkPortraitBase.CardId(data) : string.Empty;
+		cardData_ = data;
 	}
 
 	void OnClick()
 	{
-		if (onClick_ != null && cardData != null) onClick_(cardData);
+		if (onClick_ != null && cardData_ != null) onClick_(cardData_);
 	}
 
 	public static BattleFigure Link(GameObject go, string dsID, string path, Camera cam, float scale, float animSpeed, bool idle = true, bool shadow = false, FC.Action<object> onClick = null)
 	{
 		BattleFigure figure = go.GetComponent<BattleFigure>();
 		if (figure == null) figure = go.AddComponent<BattleFigure>();
-		figure.sceneCamera = cam;
-		figure.animSpeed = animSpeed;
-		figure.idle = idle;
-		figure.shadow = shadow;
 		figure.onClick_ = onClick;
 		go.transform.localScale = new Vector3(scale, scale, scale);
 		figure.dataStoreID = dsID;

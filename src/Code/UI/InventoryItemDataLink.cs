@@ -88,13 +88,7 @@ public class InventoryInfoDataLink : UIDataLink
 
 	public static InventoryInfoDataLink Link(UINode node, string ds)
 	{
-		InventoryInfoDataLink link = node.GetComponent<InventoryInfoDataLink>();
-		if (link == null)
-			link = node.gameObject.AddComponent<InventoryInfoDataLink>();
-		link.dataStoreID = ds;
-		link.dataPath = string.Empty;
-		link.Sync();
-		return link;
+		return Bind<InventoryInfoDataLink>(node, ds, string.Empty, l => { });
 	}
 
 	public void SetBagInfo(string info)

@@ -168,24 +168,16 @@ namespace FC.DS
 			else
 			{
 				object parent = Walk(value, keys, keys.Count - 1);
-				object key = keys[keys.Count - 1];
-				if (key is int i)
+				string key = (string)keys[keys.Count - 1];
+				FieldInfo f = parent.GetType().GetField(key);
+				if (f != null)
 				{
-					IList list = (IList)parent;
-					list[i] = Convert(v, list.GetType().IsArray ? list.GetType().GetElementType() : (list.GetType().IsGenericType ? list.GetType().GetGenericArguments()[0] : typeof(object)));
+					f.SetValue(parent, Convert(v, f.FieldType));
 				}
 				else
 				{
-					FieldInfo f = parent.GetType().GetField((string)key);
-					if (f != null)
-					{
-						f.SetValue(parent, Convert(v, f.FieldType));
-					}
-					else
-					{
-						PropertyInfo p = parent.GetType().GetProperty((string)key);
-						p.SetValue(parent, Convert(v, p.PropertyType));
-					}
+					PropertyInfo p = parent.GetType().GetProperty(key);
+					p.SetValue(parent, Convert(v, p.PropertyType));
 				}
 			}
 			Changed();

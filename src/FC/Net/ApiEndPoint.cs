@@ -74,7 +74,7 @@ namespace FC.Net
 					Debug.LogError("request " + r.request.id + " failed: " + r.error.Message);
 					continue;
 				}
-				Response response = new Response(r.request, r.data);
+				Response response = new Response(r.data);
 				if (response.ds != null)
 				{
 					foreach (JProperty p in response.ds.Properties())

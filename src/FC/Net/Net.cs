@@ -23,15 +23,11 @@ namespace FC.Net
 
 	public class Response
 	{
-		public Request request { get; private set; }
-		public JToken data { get; private set; }
 		public JObject ds { get; private set; }
 		public JArray events { get; private set; }
 
-		public Response(Request req, JToken reply)
+		public Response(JToken reply)
 		{
-			request = req;
-			data = reply;
 			ds = reply["ds"] as JObject;
 			events = reply["events"] as JArray;
 		}

@@ -41,24 +41,12 @@ namespace FC.UI
 
 		public static UICustomListLink Link<T>(UINode node, string dsId, string path) where T : UIDataLink
 		{
-			UICustomListLink link = node.GetComponent<UICustomListLink>();
-			if (link == null) link = node.gameObject.AddComponent<UICustomListLink>();
-			link.customType = typeof(T);
-			link.actions.Clear();
-			link.dataStoreID = dsId;
-			link.dataPath = path;
-			link.Sync();
-			return link;
+			return Bind<UICustomListLink>(node, dsId, path, l => { l.customType = typeof(T); l.actions.Clear(); });
 		}
 
 		public override void LinkListItem(UINode item, int index)
 		{
-			UIDataLink link = item.GetComponent(customType_) as UIDataLink;
-			if (link == null) link = item.gameObject.AddComponent(customType_) as UIDataLink;
-			link.dataStoreID = dataStoreID;
-			link.dataPath = dataPath + "[" + index + "]";
-			link.actions = actions;
-			link.Sync();
+			Bind(item, customType_, dataStoreID, dataPath + "[" + index + "]", l => l.actions = actions);
 		}
 	}
 
@@ -68,13 +56,7 @@ namespace FC.UI
 
 		public static UIGeneralCallbackLink Link(UINode node, string dsId, string path, Action callback)
 		{
-			UIGeneralCallbackLink link = node.GetComponent<UIGeneralCallbackLink>();
-			if (link == null) link = node.gameObject.AddComponent<UIGeneralCallbackLink>();
-			link.callback_ = callback;
-			link.dataStoreID = dsId;
-			link.dataPath = path;
-			link.Sync();
-			return link;
+			return Bind<UIGeneralCallbackLink>(node, dsId, path, l => l.callback_ = callback);
 		}
 
 		public override void OnDataChanged(object data)
@@ -87,7 +69,7 @@ namespace FC.UI
 	public class UIGeneralCallbackForDSs : MonoBehaviour
 	{
 		Action callback_;
-		string[] ids_ = new string[0];
+		string[] ids_;
 		List<DataStore> bound_ = new List<DataStore>();
 
 		public static UIGeneralCallbackForDSs Link(UINode node, Action callback, string[] dataStoreIds)
@@ -95,14 +77,14 @@ namespace FC.UI
 			UIGeneralCallbackForDSs link = node.GetComponent<UIGeneralCallbackForDSs>();
 			if (link == null) link = node.gameObject.AddComponent<UIGeneralCallbackForDSs>();
 			link.callback_ = callback;
-			link.ids_ = dataStoreIds ?? new string[0];
+			link.ids_ = dataStoreIds;
 			link.Sync();
 			return link;
 		}
 
 		public static void Sync(UINode node)
 		{
-			UIGeneralCallbackForDSs link = node != null ? node.GetComponent<UIGeneralCallbackForDSs>() : null;
+			UIGeneralCallbackForDSs link = node.GetComponent<UIGeneralCallbackForDSs>();
 			if (link != null) link.Sync();
 		}
 

@@ -45,38 +45,19 @@ namespace FC.UI
 
 	public class UISliceData
 	{
-		public string spriteName;
-
-		public UISliceData(string sprite)
-		{
-			spriteName = sprite;
-		}
 	}
 
+	// The look (slice data) is not drawn, so only lockDisable is kept.
 	public class UIButtonSliced : UISpriteSliced
 	{
-		bool lockDisable_;
-
-		public UISliceData normalSliceData { get; set; } = new UISliceData("normal");
-		public UISliceData pressSliceData { get; set; } = new UISliceData("press");
-		public UISliceData disableSliceData { get; set; } = new UISliceData("disable");
-		UISliceData sliced_;
-
-		public UISliceData slicedData
-		{
-			get { return sliced_ ?? normalSliceData; }
-			set { sliced_ = value; }
-		}
-
-		public bool lockDisable
-		{
-			get { return lockDisable_; }
-			set { lockDisable_ = value; slicedData = value ? disableSliceData : normalSliceData; }
-		}
+		public UISliceData normalSliceData { get; set; }
+		public UISliceData pressSliceData { get; set; }
+		public UISliceData disableSliceData { get; set; }
+		public UISliceData slicedData { get; set; }
+		public bool lockDisable { get; set; }
 
 		public void SetChecked(bool check)
 		{
-			slicedData = check ? pressSliceData : normalSliceData;
 		}
 	}
 
@@ -239,19 +220,16 @@ namespace FC.UI
 
 	public class UIScrollBar : UIWidget
 	{
-		public UINode target { get; private set; }
-
 		public void SetDocumentTarget(UINode node)
 		{
-			target = node;
 		}
 	}
 
 	public class UICamera : MonoBehaviour
 	{
-		public enum EventType { World_3D, UI_3D, World_2D, UI_2D }
+		public enum EventType { World_3D }
 
-		public EventType eventType { get; set; } = EventType.UI_3D;
+		public EventType eventType { get; set; }
 		public static GameObject selectedObject { get; set; }
 	}
 

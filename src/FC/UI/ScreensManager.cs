@@ -57,21 +57,6 @@ namespace FC.UI
 			foreach (UIScreen s in shown) s.transform.SetAsLastSibling();
 		}
 
-		public void PopScreen(int group)
-		{
-			UIScreen top = null;
-			foreach (UIScreen s in shown) if (s.layer == group) top = s;
-			DestroyScreen(top);
-		}
-
-		public void RemoveScreen(string name, int group)
-		{
-			foreach (UIScreen s in new List<UIScreen>(shown))
-			{
-				if (s.layer == group && s.name == name) DestroyScreen(s);
-			}
-		}
-
 		public void ClearScreenGroup(int group)
 		{
 			foreach (UIScreen s in new List<UIScreen>(shown))

@@ -5,7 +5,7 @@ namespace FC.UI
 	// A tween runs while enabled: it moves its value from "from" to "to" over duration, then calls finishedFunction.
 	public abstract class UITweener : MonoBehaviour
 	{
-		public enum Style { Once, Loop, PingPong }
+		public enum Style { Once, PingPong }
 
 		public Style style = Style.Once;
 		public float duration = 1f;
@@ -28,11 +28,6 @@ namespace FC.UI
 			Play(true);
 		}
 
-		public void PlayReverse()
-		{
-			Play(false);
-		}
-
 		public void ResetToBeginning()
 		{
 			factor_ = direction_ > 0 ? 0f : 1f;
@@ -53,8 +48,7 @@ namespace FC.UI
 		void Update()
 		{
 			factor_ += direction_ * (duration > 0f ? UnityEngine.Time.deltaTime / duration : 1f);
-			if (style == Style.Loop && factor_ > 1f) factor_ -= 1f;
-			else if (style == Style.PingPong && (factor_ > 1f || factor_ < 0f))
+			if (style == Style.PingPong && (factor_ > 1f || factor_ < 0f))
 			{
 				factor_ = factor_ > 1f ? 2f - factor_ : -factor_;
 				direction_ = -direction_;

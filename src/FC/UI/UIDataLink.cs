@@ -54,6 +54,23 @@ namespace FC.UI
 		{
 			Unbind();
 		}
+
+		// The link of that type on the node (added if missing), set up by init, then bound to dsId/path.
+		protected static UIDataLink Bind(UINode node, System.Type type, string dsId, string path, System.Action<UIDataLink> init)
+		{
+			UIDataLink link = node.GetComponent(type) as UIDataLink;
+			if (link == null) link = node.gameObject.AddComponent(type) as UIDataLink;
+			init(link);
+			link.dataStoreID_ = dsId;
+			link.dataPath_ = path;
+			link.Sync();
+			return link;
+		}
+
+		protected static T Bind<T>(UINode node, string dsId, string path, System.Action<T> init) where T : UIDataLink
+		{
+			return (T)Bind(node, typeof(T), dsId, path, l => init((T)l));
+		}
 	}
 
 	public class UIGeneralNodeLink : UIDataLink
@@ -63,14 +80,7 @@ namespace FC.UI
 
 		public static UIGeneralNodeLink Link(UINode node, string dsId, string path, Function<object> formatter = null)
 		{
-			UIGeneralNodeLink link = node.GetComponent<UIGeneralNodeLink>();
-			if (link == null) link = node.gameObject.AddComponent<UIGeneralNodeLink>();
-			link.node_ = node;
-			link.formatter_ = formatter;
-			link.dataStoreID = dsId;
-			link.dataPath = path;
-			link.Sync();
-			return link;
+			return Bind<UIGeneralNodeLink>(node, dsId, path, l => { l.node_ = node; l.formatter_ = formatter; });
 		}
 
 		public override void OnDataChanged(object data)

@@ -63,9 +63,6 @@ public class ArenaRewardVO
 
 public class ArenaRewardContentVO
 {
-	public int type;
-	public int subType;
-	public int count;
 	public DeckItemVO extra;
 }
 
@@ -107,7 +104,7 @@ public class ArenaRivalItemList
 	public List<ArenaRivalItemVO> list = new List<ArenaRivalItemVO>();
 }
 
-// Reply of "getArenaRankList"; mergeSelfData marks the player in the list, or adds him at the end.
+// Reply of "getArenaRankList"; mergeSelfData adds the player at the end unless he is in the list.
 public class ArenaRankingListVO
 {
 	public List<ArenaRankItemVO> list = new List<ArenaRankItemVO>();
@@ -115,27 +112,13 @@ public class ArenaRankingListVO
 
 	public void mergeSelfData()
 	{
-		if (self == null) return;
-		self.isSelf = true;
-		foreach (ArenaRankItemVO item in list)
-		{
-			if (item.uid == self.uid)
-			{
-				item.isSelf = true;
-				return;
-			}
-		}
-		list.Add(self);
+		if (self != null && !list.Exists(item => item.uid == self.uid)) list.Add(self);
 	}
 }
 
 public class ArenaRankItemVO
 {
 	public string uid;
-	public string name;
-	public int rank;
-	public int points;
-	public bool isSelf;
 }
 
 // Lobby list rows (class store "DataStoreArenaEntances").
