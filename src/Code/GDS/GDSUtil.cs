@@ -9,9 +9,22 @@ public static class GDSUtil
 		get { return Facade.Instance.dataStoreManager.GetValue("gds", string.Empty) as JObject; }
 	}
 
+	static JObject parsed_;
+	static GDS_VO gdsVO_;
+
+	// Parsed once per reply that sets the store, not on every read.
 	public static GDS_VO gdsVO
 	{
-		get { return gds?.ToObject<GDS_VO>() ?? new GDS_VO(); }
+		get
+		{
+			JObject root = gds;
+			if (gdsVO_ == null || root != parsed_)
+			{
+				parsed_ = root;
+				gdsVO_ = root?.ToObject<GDS_VO>() ?? new GDS_VO();
+			}
+			return gdsVO_;
+		}
 	}
 
 	public static int gds_GetLevelMaxCard()
