@@ -1,5 +1,5 @@
 // Stand-in for the Unity player: the host that starts the game's AppMgr, runs frames at 30 a second and takes
-// commands (wait, click, type, key, dump, call, quit) from standard input or a script. Tests use it as well.
+// commands (wait, click, type, key, dump, call, send, quit) from standard input or a script. Tests use it as well.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -220,6 +220,7 @@ namespace UnityPlayer
 					case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Step(FrameTime); break;
 					case "dump": Console.Write(Dump(words.Count > 1 ? words[1] : null)); break;
 					case "call": Console.WriteLine("=> " + Format(Call(words[1], words.Skip(2).ToArray()) ?? "null")); break;
+					case "send": Require(words[1]).SendMessage(words[2], words.Count > 3 ? rest(3) : null); Engine.Step(FrameTime); break;
 					case "quit": return false;
 					default: Console.WriteLine("unknown command: " + words[0]); break;
 				}
