@@ -23,6 +23,7 @@ namespace GameServer
 			}
 			Server server = new Server(port, dirs);
 			server.Start();
+			new ChatRelay(chatPort).Start();
 			Console.WriteLine("GameServer " + server.url + " data: " + string.Join(", ", server.dataDirs) + " chat port: " + chatPort);
 			Thread.Sleep(Timeout.Infinite);
 		}

@@ -33,6 +33,7 @@ public class ChatSocket : KSocket<CBasePack>
 			chDic = new Dictionary<string, KChatChanel>();
 			_packMgr = new ChatPackMgr();
 			IsLogIn = false;
+			IgnoreUserList = new List<string>();
 		}
 	#endregion
 
@@ -261,6 +262,7 @@ public class ChatSocket : KSocket<CBasePack>
 			if (groupId == null) {
 				groupId = ChatSocket.WHISPER_GROUP;
 			}
+			KChatChanel.UID = loginData?.userInfo.userId;	// the filter drops this socket's own echo
 			KChatChanel ch;
 			if (chDic.TryGetValue(groupId,out ch))
 				return ch.Pop(Q_SEND,true);
