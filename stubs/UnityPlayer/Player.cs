@@ -191,6 +191,8 @@ namespace UnityPlayer
 		{
 			if (t == typeof(string) || t == typeof(object)) return s == "null" ? null : s;
 			if (t.IsEnum) return Enum.Parse(t, s, true);
+			ConstructorInfo made = t.GetConstructor(new[] { typeof(string) });
+			if (made != null) return made.Invoke(new object[] { s });
 			return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 		}
 

@@ -31,6 +31,7 @@ public class GameStateLogin : GameState
 		world = data.Value<string>("world");
 		account = data.Value<string>("account") ?? account;
 		PlayerInfoUtil.OnLoginIn();
+		PartyUtil.ClearData();
 		KBFacebookMgr.Instance.Iniliaze();
 		if (!((GameStateFTE)GetState(GameStateFTE.StateName)).ProcessBrokenFTE())
 		{

@@ -4,7 +4,7 @@ using FC.UI;
 using UnityEngine;
 
 // The item prompt ("UserItemPrompt"): spend count of an item, buying the missing ones with gems first.
-// A player who has enough is not asked (unless bForceConfirm); with useNow the prompt uses the item itself.
+// With useNow the prompt uses the item itself.
 public class GameStateUserItemPrompt : GameState
 {
 	public const string StateName = "UserItemPrompt";
@@ -18,11 +18,6 @@ public class GameStateUserItemPrompt : GameState
 	{
 		data_ = data as UseItemConfirmingData;
 		int lack = data_.count - PropertyUtil.GetItemCount(data_.itemId);
-		if (lack <= 0 && !data_.bForceConfirm)
-		{
-			Coroutines.NextFrame(() => OnOK(null));
-			return;
-		}
 		ItemData item = ItemUtil.GetItemData(data_.itemId);
 		UIScreen mask = CreateScreen("ScreenMask");
 		PushScreen(mask, UIGroup.Dialog);
