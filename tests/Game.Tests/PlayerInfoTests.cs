@@ -181,12 +181,14 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(0, 12)]
-		[InlineData(3 * 180 + 179, 15)]
-		[InlineData(100000, 20)]
-		public void RealTimeApGrowsFromApTimeBySpeedUpToMax(int secondsAgo, int ap)
+		[InlineData(0, 180, 12)]
+		[InlineData(3 * 180 + 179, 180, 15)]
+		[InlineData(100, 30, 15)]
+		[InlineData(100000, 180, 20)]
+		public void RealTimeApGrowsFromApTimeBySpeedUpToMax(int secondsAgo, int speed, int ap)
 		{
 			using var game = Profile();
+			SetPlayer("recoverAPSpeed", speed);
 			SetPlayer("aptime", FC.Time.Now - secondsAgo);
 			Assert.Equal(ap, PlayerInfoUtil.curRealTimeAP);
 			Assert.Equal(ap + "/20", Text("ApValue"));
