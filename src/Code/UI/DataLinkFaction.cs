@@ -1,6 +1,7 @@
 using FC.UI;
 using UnityEngine;
 
+// One faction of the race choice: its name and its card; a click emits "selectFaction" with the faction.
 public class DataLinkFaction : UIDataLink
 {
 	GameStateFaction.FactionInfo info_;
@@ -13,7 +14,9 @@ public class DataLinkFaction : UIDataLink
 	public override void OnDataChanged(object data)
 	{
 		info_ = data as GameStateFaction.FactionInfo;
-		GetComponent<UINode>().SetData(info_ != null ? info_.factionName : null);
+		UINode node = GetComponent<UINode>();
+		node.GetUINode("ID_Name").SetData(info_ != null ? info_.factionName : null);
+		UIDataLinkPortrait.Link(node.GetUINode("ID_Card"), dataStoreID, dataPath + ".card");
 	}
 
 	void OnClickFaction(GameObject go)
