@@ -6,7 +6,8 @@ namespace FC.UI
 	{
 		UINode parent_;
 
-		public string id { get { return gameObject.name; } }
+		// one per node: the items a list clones from its template share their name
+		public string id { get { return GetInstanceID().ToString(); } }
 		public object data { get; protected set; }
 		public bool click { get; set; } = true;
 		public Vector2 position { get; set; }

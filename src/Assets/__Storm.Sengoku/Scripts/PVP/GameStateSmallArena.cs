@@ -71,6 +71,7 @@ public class GameStateSmallArena : GameState
 			if(fightingRoomData != null)
 			{
 				fightingRoomData.FixData();
+				fightingRoomData.smallArena.bigArena = bigArenaID;
 			}
 			SetMiddlePanelContent();
 			SetAllRivals();
