@@ -13,10 +13,10 @@ namespace Game.Tests
 		const string BossVersus = "{\"events\":[{\"id\":\"getVSInfo\",\"data\":{\"self\":{\"deckRank\":\"B\",\"hero\":{\"HP\":4100}},"
 			+ "\"normalBoss\":{\"bossId\":120020,\"level\":20,\"battleId\":502,\"downCountInt\":0,\"downCount\":\"\",\"hero\":{\"id\":120020,\"HP\":100,\"maxHP\":400}},\"costLimit\":1}}]}";
 
-		static UINode Ui(string id) { return Facade.Instance.screensManager.GetUINode(id); }
-		static string Text(string id) { return ((UILabel)Ui(id)).text; }
-		static bool Shown(string id) { UINode n = Ui(id); return n != null && n.gameObject.activeInHierarchy; }
-		static UINode In(string screen, string id) { return Player.Find(screen).GetComponent<UIScreen>().GetUINode(id); }
+		internal static UINode Ui(string id) { return Facade.Instance.screensManager.GetUINode(id); }
+		internal static string Text(string id) { return ((UILabel)Ui(id)).text; }
+		internal static bool Shown(string id) { UINode n = Ui(id); return n != null && n.gameObject.activeInHierarchy; }
+		internal static UINode In(string screen, string id) { return Player.Find(screen).GetComponent<UIScreen>().GetUINode(id); }
 
 		static GameHarness Enter(string state, params string[] replies)
 		{
