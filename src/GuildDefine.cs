@@ -247,6 +247,10 @@ public class GuildEventItemDataLink : UIDataLink
 		{
 			return StringUtil.GetString("guild.title.officer");
 		}
+		else if(type == "3")
+		{
+			return StringUtil.GetString("guild.title.elite");
+		}
 		return StringUtil.GetString("guild.title.member");
 	}
 

@@ -713,14 +713,14 @@ internal class GameStateGuildMain : GameState
         }
     }
 
-    private void onOpenLeaderBoardPage()
+    private void onOpenLeaderBoardPage(int page = 0)
     {
         Request request = GameState.GetRequest("lookupGuild");
 
         if (request != null)
         {
             request.AddData("prefix", string.Empty);
-            request.AddData("page", 0);
+            request.AddData("page", page);
             request.AddData("count", GameStateGuildMain.LOOKUP_COUNT);
             request.AddData("searchType", GameStateGuildMain.DEFAULT_SERRCH_TYPE);
 
@@ -895,7 +895,7 @@ internal class GameStateGuildMain : GameState
 
         int curDataCount = leaderItemList.list.Count;
 
-        if (curDataCount > GameStateGuildMain.LOOKUP_COUNT && curDataCount < GameStateGuildMain.SEEMORE_COUNT * 16)
+        if (curDataCount >= GameStateGuildMain.LOOKUP_COUNT && curDataCount < GameStateGuildMain.SEEMORE_COUNT * 16)
         {
             GuildItemData tmpItemData = new GuildItemData();
             tmpItemData.showMore = true;
@@ -907,6 +907,7 @@ internal class GameStateGuildMain : GameState
         tmpStore.SetValue("list", leaderItemList.list);
 
         UICustomListLink link = UICustomListLink.Link<GuildLeaderBoardItemDataLink>(LeaderBoardList, DataStore_GuildLeaderBoard, "list");
+        link.actions.On<GuildItem>(GuildLeaderBoardItemDataLink.Event_ClickShowMore, item => onOpenLeaderBoardPage(leaderBoardData.nextPage));
     }
 
     private void setOptionPageContent()

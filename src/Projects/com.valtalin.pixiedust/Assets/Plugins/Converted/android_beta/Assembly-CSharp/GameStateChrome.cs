@@ -332,6 +332,7 @@ class GameStateChrome: GameState
         menu.AddMenuItem("party", "sidebar.chrome.party", "GotoParty", null, false, false);
         menu.AddMenuItem("arena", "sidebar.chrome.arena", null, GotoArena, false, false);
         menu.AddMenuItem("shop", "sidebar.chrome.shop", "GotoShop", null, false, false);
+        menu.AddMenuItem("guild", "sidebar.chrome.guild", null, GotoGuild, false, false);
         menu.bShowBuyGems = true;
 
         GameState.ActiveState("menu", menu);
