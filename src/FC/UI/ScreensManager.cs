@@ -109,6 +109,7 @@ namespace FC.UI
 					go.transform.SetParent(node.transform, false);
 					if ((bool?)c["active"] == false) go.SetActive(false);
 					BuildChildren(go.AddComponent(NodeType(c, typeof(UINode))) as UINode, c);
+					if ((bool?)c["active"] == false) go.SetActive(false);
 				}
 			}
 			JArray components = json["components"] as JArray;
