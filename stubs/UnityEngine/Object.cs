@@ -30,7 +30,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Object u ? this == u : (o == null && destroyed); }
 		public override int GetHashCode() { return instanceId; }
-		public int GetInstanceID() { return instanceId; }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }

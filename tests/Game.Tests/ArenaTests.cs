@@ -257,6 +257,7 @@ namespace Game.Tests
 			game.RunUntil(() => Player.Find("versus") != null);
 			Player.Click("battle");
 			Player.Wait(0.5f);
+			if (expect == "itemUse") Player.Click("OKBtn");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
 			Assert.Equal(expect != null && expect.EndsWith("."), battle.Count == 0);
 			if (expect == "itemUse") Assert.Equal(PropertyUtil.bpItemID, (int)Sent(game, "itemUse")["itemId"]);

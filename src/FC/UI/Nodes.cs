@@ -185,6 +185,7 @@ namespace FC.UI
 				GameObject go = Instantiate(template_, transform);
 				go.SetActive(true);
 				items_.Add(go.GetComponent<UINode>());
+				items_[items_.Count - 1].id = name + "[" + (items_.Count - 1) + "]";
 			}
 			UIDataListLink link = GetComponent<UIDataListLink>();
 			if (link == null) return;

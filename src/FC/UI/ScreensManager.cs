@@ -107,7 +107,6 @@ namespace FC.UI
 				{
 					GameObject go = new GameObject((string)c["name"] ?? "node");
 					go.transform.SetParent(node.transform, false);
-					if ((bool?)c["active"] == false) go.SetActive(false);
 					BuildChildren(go.AddComponent(NodeType(c, typeof(UINode))) as UINode, c);
 					if ((bool?)c["active"] == false) go.SetActive(false);
 				}

@@ -5,9 +5,10 @@ namespace FC.UI
 	public class UINode : MonoBehaviour
 	{
 		UINode parent_;
+		string id_;
 
-		// one per node: the items a list clones from its template share their name
-		public string id { get { return GetInstanceID().ToString(); } }
+		// the name, or for a list's item its place: the items a list clones share their name
+		public string id { get { return id_ ?? gameObject.name; } set { id_ = value; } }
 		public object data { get; protected set; }
 		public bool click { get; set; } = true;
 		public Vector2 position { get; set; }
