@@ -13,13 +13,13 @@ namespace Game.Tests
 	public class InventoryTests
 	{
 		// Runs one host command, then frames until every request is answered.
-		static void Do(GameHarness game, string line)
+		internal static void Do(GameHarness game, string line)
 		{
 			Player.Execute(line);
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
 		}
 
-		static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
+		internal static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
 
 		static void OpenBag(GameHarness game)
 		{

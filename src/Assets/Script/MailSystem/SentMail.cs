@@ -124,8 +124,11 @@ public class SentMail : MailBase
 			
 		foreach(MailItemVO vo in ml.mails)
 		{
-            if (m_SentMailList.mails.Count > 100)
+            if (m_SentMailList.mails.Count >= 100)
+            {
+                MailListVO.Sort(m_SentMailList);
                 m_SentMailList.mails.RemoveAt(m_SentMailList.mails.Count-1);
+            }
 			m_SentMailList.mails.Add(vo);
 		}
 		
