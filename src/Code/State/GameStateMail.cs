@@ -99,7 +99,10 @@ public class GameStateMail : GameState
 	public override bool OnNetEvent(string id, JToken data)
 	{
 		if (id == "updateSeed")
+		{
 			MailManager.Instance.AppendSeed(data);
+			GameStateChrome.EmitAllUnreadCound();
+		}
 		return false;
 	}
 

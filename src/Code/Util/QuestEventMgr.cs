@@ -10,16 +10,22 @@ public class QuestEventMgr
 	public const string ApplyPointState = "ApplyPoint";
 
 	static QuestEventMgr instance_;
+	static Facade facade_;
 	static Dictionary<int, UIScreen> masks_ = new Dictionary<int, UIScreen>();
 
 	Queue<KeyValuePair<string, object>> commands_ = new Queue<KeyValuePair<string, object>>();
 	bool running_;
 
+	// one queue per Facade (a new login makes a new Facade)
 	public static QuestEventMgr Instance
 	{
 		get
 		{
-			if (instance_ == null) instance_ = new QuestEventMgr();
+			if (instance_ == null || facade_ != Facade.Instance)
+			{
+				facade_ = Facade.Instance;
+				instance_ = new QuestEventMgr();
+			}
 			return instance_;
 		}
 	}
@@ -42,6 +48,7 @@ public class QuestEventMgr
 		}
 	}
 
+	// The popup reads its level-up from store "ds_levelup": each queued one puts its own there when it shows.
 	public void PushLevelUpCommand(JToken data)
 	{
 		Push("levelup", data);
@@ -71,6 +78,7 @@ public class QuestEventMgr
 		{
 			KeyValuePair<string, object> c = commands_.Dequeue();
 			running_ = GameState.GetState(c.Key) != null;
+			if (c.Key == "levelup") GameState.GetDataStore("ds_levelup").SetValue("", c.Value);
 			GameState.PushState(c.Key, c.Value);
 		}
 	}

@@ -108,6 +108,7 @@ namespace FC.UI
 					GameObject go = new GameObject((string)c["name"] ?? "node");
 					go.transform.SetParent(node.transform, false);
 					BuildChildren(go.AddComponent(NodeType(c, typeof(UINode))) as UINode, c);
+					if ((bool?)c["active"] == false) go.SetActive(false);
 				}
 			}
 			JArray components = json["components"] as JArray;

@@ -75,6 +75,7 @@ class GameStateChrome: GameState
                 {
                     bool haveOffer = GlobalInfoUtil.haveBeginOffer;
                     beginnerOfferNode.gameObject.SetActive(haveOffer);
+                    UIEventListener.Get(beginnerOfferNode.gameObject).onClick = OnClickBeginnerOffer;
                 }
                 return false;
             case "getGuild":
