@@ -48,7 +48,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Maintenance", "Welcome back!" }, Player.Find("MsgList").GetComponentsInChildren<UILabel>().Where(l => l.name == "Title").Select(l => l.text));
 			Assert.NotNull(Player.Find("eventRef/miniGameCkick"));
 			Assert.Null(Player.Find("chrome/BeginnerOffer"));
-			Assert.Equal(3, Enumerable.Range(0, 3).Count(i => Player.Find("homepage/member" + i) != null));
+			Run(game, "click homepage/member1");
+			Assert.Contains("GameState not registered: MainParty", game.errors);
 			Wait(game, 91);
 			Assert.Equal(2, game.server.requests.Count(r => r == "updateSeed"));
 		}
