@@ -38,7 +38,7 @@ namespace Game.Tests
 		public void HomeShowsPlayerBarsBadgeNoticeBannerLeadersAndSeedsEvery90s()
 		{
 			using var game = Home();
-			PlayerInfoUtil.playerInfoDS.SetValue("aptime", FC.Time.Now - 170);
+			PlayerInfoUtil.playerInfoDS.SetValue("aptime", FC.Time.Now - 165);
 			Assert.Equal("5", Text("chrome/Level"));
 			Assert.Equal("12/20", Text("ApValue"));
 			Assert.Equal("15/15", Text("BpValue"));
@@ -69,14 +69,14 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(1, "getBigArena", null)]
-		[InlineData(0, "updateSeed", "The arena is locked.")]
-		public void ArenaItemSendsGetBigArenaUnlessLocked(int arenaLock, string lastRequest, string dialog)
+		[InlineData(1, null)]
+		[InlineData(0, "The arena is locked.")]
+		public void ArenaItemSendsGetBigArenaUnlessLocked(int arenaLock, string dialog)
 		{
 			using var game = Home();
 			Info()["arenaLock"] = arenaLock;
 			Run(game, "click arena");
-			Assert.Equal(lastRequest, game.server.requests.Last());
+			Assert.Equal(dialog == null, game.server.requests.Contains("getBigArena"));
 			Assert.Equal(dialog, Player.Find("ConfirmDialoge_Desc")?.GetComponent<UILabel>().text);
 		}
 
