@@ -58,7 +58,7 @@ namespace Game.Tests
 		public void MenuListsItemsAndRunsTheirActions()
 		{
 			using var game = Home();
-			Assert.Equal(new[] { "summon", "quest", "party", "arena", "shop" }, Player.Find("Menu_List").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
+			Assert.Equal(new[] { "summon", "quest", "party", "arena", "shop", "guild" }, Player.Find("Menu_List").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 			Run(game, "click quest");
 			Assert.Contains("GameState not registered: questmain", game.errors);
 			Run(game, "click BuyGems");
