@@ -63,9 +63,13 @@ namespace GameServer
 				HttpListenerContext ctx;
 				try { ctx = listener_.GetContext(); }
 				catch (Exception) { return; }
-				try { Handle(ctx); }
-				catch (Exception e) { Console.WriteLine("GameServer error: " + e.Message); ctx.Response.StatusCode = 500; }
-				ctx.Response.Close();
+				try
+				{
+					try { Handle(ctx); }
+					catch (Exception e) { Console.WriteLine("GameServer error: " + e.Message); ctx.Response.StatusCode = 500; }
+					ctx.Response.Close();
+				}
+				catch (Exception) when (!listener_.IsListening) { return; } // stopped while answering
 			}
 		}
 

@@ -43,6 +43,7 @@ namespace Game.Tests
 			GameStateLoading.Reset();
 			new GameObject("AppMgr").AddComponent<AppMgr>();
 			Facade.Instance.apiEndPoint.url = server.url;
+			AppMgr.Instance.config["otaUrl"] = server.url.Replace("/api", "/ota/");
 			RunUntil(() => server.requests.Contains("login") && Facade.Instance.apiEndPoint.pending == 0);
 		}
 
