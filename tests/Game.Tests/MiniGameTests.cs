@@ -22,7 +22,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Home after its updateSeed reply. Chrome times updateSeed (once in 90 s) with a static, which a new boot starts again.</summary>
-		internal static GameHarness Home(params string[] replies)
+		static GameHarness Home(params string[] replies)
 		{
 			typeof(AppMgr).Assembly.GetType("GameStateChrome").GetField("m_updateSeedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1e8f);
 			var game = new GameHarness(replies);

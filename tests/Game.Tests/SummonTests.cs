@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using FC;
 using FC.State;
@@ -24,11 +23,6 @@ namespace Game.Tests
 	{
 		const string OneCard = "{\"events\":[{\"id\":\"doGacha\",\"data\":{\"assets\":[{\"type\":2,\"extra\":{\"gid\":22,\"id\":13001,\"star\":3}}]}}]}";
 		const string NoFiveStars = "{\"events\":[{\"id\":\"doGacha\",\"data\":{\"assets\":[{\"type\":2,\"extra\":{\"id\":13001,\"star\":3}},{\"type\":2,\"extra\":{\"id\":11001,\"star\":4}}]}}]}";
-
-		static string Broke()
-		{
-			return File.ReadAllText(Path.Combine(GameServer.Server.defaultDataDir, "..", "broke", "updateSeed.json"));
-		}
 
 		static void OpenSummon(GameHarness game)
 		{
@@ -121,7 +115,11 @@ namespace Game.Tests
 		[InlineData(3, "UserItemPrompt")]
 		public void AnOfferThePlayerCannotPayAsksForMore(int offer, string asks)
 		{
-			using var game = MiniGameTests.Home("updateSeed", Broke());
+			using var game = new GameHarness();
+			game.Boot();
+			Facade.Instance.dataStoreManager.GetDataStore("playerinfo").SetValue("gems", 0);
+			Facade.Instance.dataStoreManager.GetDataStore("playerinfo").SetValue("friendPoint", 0);
+			Facade.Instance.dataStoreManager.GetDataStore("inventory").SetValue("assets[3].count", 0);
 			OpenSummon(game);
 			Assert.Equal(Color.red, Player.Find("ID_Cost[" + offer + "]").GetComponent<UINode>().color);
 			Player.Click("Do_Summon[" + offer + "]");
