@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using FC;
 using FC.DS;
 using FC.State;
@@ -180,11 +181,14 @@ namespace Game.Tests
 		public void FreeRefreshRedrawsTheRoomAndKeepsItsBigArena()
 		{
 			using var game = Room();
+			// the room asks for itself again when the dialog closes: the server now holds the new rivals
+			string refreshed = File.ReadAllText(Path.Combine(GameServer.Server.defaultDataDir, "refreshSmallArena.json"));
+			File.WriteAllText(Path.Combine(game.server.dataDirs[0], "enterSmallArena.json"), refreshed.Replace("\"refreshSmallArena\"", "\"enterSmallArena\""));
 			Player.Click("refresh");
 			Assert.Equal("Refresh your rivals for free.", Text("TipDesc"));
 			Assert.Equal("0", Text("GemNum"));
 			Player.Click("Refresh");
-			game.RunUntil(() => Text("RivalList[0]:RivalName") == "Tristan");
+			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0 && Text("RivalList[0]:RivalName") == "Tristan");
 			Assert.Equal(1, (int)Sent(game, "refreshSmallArena")["bigArena"]);
 			Assert.Null(Player.Find("SmallArenaRefresh"));
 			Player.Click("ladder");
