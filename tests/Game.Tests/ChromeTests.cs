@@ -9,29 +9,15 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
 	// Home ("chrome"), its side menu, dialogs, Back key, beginner offer, level-up and background.
 	public class ChromeTests
 	{
-		static readonly Type chrome = typeof(AppMgr).Assembly.GetType("GameStateChrome");
-
-		// Boots to home as a new run of the game would: chrome's once-a-run statics start over.
-		static GameHarness Home(params string[] replies)
-		{
-			chrome.GetField("m_updateSeedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1e8f);
-			chrome.GetField("beginnerOfferHaveShowed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			var game = new GameHarness(replies);
-			game.Boot();
-			game.RunUntil(() => game.server.requests.Contains("updateSeed") && Facade.Instance.apiEndPoint.pending == 0 && Player.Find("chrome") != null);
-			return game;
-		}
-
-		static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
-		static string Top() { return Facade.Instance.stateManager.GetTopStateName(); }
+		static GameHarness Home(params string[] replies) { return new GameHarness(replies).Home(); }
 		static JObject Info() { return PlayerInfoUtil.playerInfoObject; }
-		static void Run(GameHarness game, string line) { Player.Execute(line); game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0); }
 		static void Wait(GameHarness game, float s) { for (float t = 0; t < s; t += 0.1f) Engine.Step(0.1f); game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0); }
 
 		[Fact]
@@ -48,7 +34,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Maintenance", "Welcome back!" }, Player.Find("MsgList").GetComponentsInChildren<UILabel>().Where(l => l.name == "Title").Select(l => l.text));
 			Assert.NotNull(Player.Find("eventRef/miniGameCkick"));
 			Assert.Null(Player.Find("chrome/BeginnerOffer"));
-			Run(game, "click homepage/member1");
+			game.Do("click homepage/member1");
 			Assert.Contains("GameState not registered: MainParty", game.errors);
 			Wait(game, 91);
 			Assert.Equal(2, game.server.requests.Count(r => r == "updateSeed"));
@@ -59,12 +45,12 @@ namespace Game.Tests
 		{
 			using var game = Home();
 			Assert.Equal(new[] { "summon", "quest", "party", "arena", "shop", "guild" }, Player.Find("Menu_List").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
-			Run(game, "click quest");
+			game.Do("click quest");
 			Assert.Contains("GameState not registered: questmain", game.errors);
-			Run(game, "click BuyGems");
+			game.Do("click BuyGems");
 			Assert.Equal("payouts", game.server.requests.Last());
 			Assert.Equal(150, PlayerInfoUtil.gems);
-			Run(game, "click summon");
+			game.Do("click summon");
 			Assert.Equal("summon", Top());
 		}
 
@@ -75,7 +61,7 @@ namespace Game.Tests
 		{
 			using var game = Home();
 			Info()["arenaLock"] = arenaLock;
-			Run(game, "click arena");
+			game.Do("click arena");
 			Assert.Equal(dialog == null, game.server.requests.Contains("getBigArena"));
 			Assert.Equal(dialog, Player.Find("ConfirmDialoge_Desc")?.GetComponent<UILabel>().text);
 		}
@@ -94,7 +80,7 @@ namespace Game.Tests
 			Facade.Instance.stateManager.PushState("confirmDialoge", new ConfirmDialogeData("Sure?", "", flag, yes => answers.Add(yes), locked, 40));
 			Assert.Equal(shown, string.Join(" ", new[] { "OK", "Cancel", "Buy" }.Where(b => Player.Find("Button" + b + "Panel") != null)));
 			Assert.Equal(flag == ConfirmDialogeData.ButtonFlag.Buy ? "40" : null, Player.Find("ItemPrice")?.GetComponent<UILabel>().text);
-			Run(game, "click " + button);
+			game.Do("click " + button);
 			Assert.Equal(new[] { answer }, answers);
 			Assert.Equal(pops ? "chrome" : "confirmDialoge", Top());
 		}
@@ -106,10 +92,10 @@ namespace Game.Tests
 			EscapeResponseManager.RegisterResponse(Player.Find("Settings"), "OnClick", 5);
 			var answers = new List<bool>();
 			Facade.Instance.stateManager.PushState("confirmDialoge", new ConfirmDialogeData("Sure?", "", ConfirmDialogeData.ButtonFlag.Both, yes => answers.Add(yes)));
-			Run(game, "key escape");
+			game.Do("key escape");
 			Assert.Equal(new[] { false }, answers);
 			Assert.Equal("chrome", Top());
-			Run(game, "key escape");
+			game.Do("key escape");
 			Assert.Contains("GameState not registered: Settings", game.errors);
 		}
 
@@ -117,13 +103,13 @@ namespace Game.Tests
 		public void BackOnHomeAsksToQuitAndOkEndsTheHost()
 		{
 			using var game = Home();
-			Run(game, "key escape");
+			game.Do("key escape");
 			Assert.Equal("Quit the game?", Text("ConfirmDialoge_Desc"));
-			Run(game, "key escape");
+			game.Do("key escape");
 			Assert.Equal("chrome", Top());
 			Assert.False(Engine.quitRequested);
-			Run(game, "key escape");
-			Run(game, "click ButtonOK");
+			game.Do("key escape");
+			game.Do("click ButtonOK");
 			Assert.True(Engine.quitRequested);
 		}
 
@@ -133,16 +119,16 @@ namespace Game.Tests
 		public void BarOpensThePotionPromptOrSaysFull(string bar, string time, int potion)
 		{
 			using var game = Home();
-			Run(game, "click " + bar);
+			game.Do("click " + bar);
 			Assert.Equal(potion == 2 ? "Your AP is full." : "Your BP is full.", Text("ConfirmDialoge_Desc"));
-			Run(game, "click ButtonOK");
+			game.Do("click ButtonOK");
 			var active = new List<string>();
 			Facade.Instance.stateManager.emitter.On<string>("EventStateActive", id => active.Add(id));
 			Info()[time] = FC.Time.Now;
-			Run(game, "click " + bar);
+			game.Do("click " + bar);
 			Assert.Contains("UserItemPrompt", active);
 			game.RunUntil(() => game.server.requests.Contains("itemUse") || Player.Find("UserItemPrompt") != null);
-			if (Player.Find("UserItemPrompt") != null) Run(game, "click OKBtn");
+			if (Player.Find("UserItemPrompt") != null) game.Do("click OKBtn");
 			Assert.Equal(potion, (int)game.server.bodies.Last(b => (string)b["cmd"] == "itemUse")["data"]["itemId"]);
 		}
 
@@ -161,17 +147,17 @@ namespace Game.Tests
 			Assert.Null(Player.Find("chrome/BeginnerOffer"));
 			Facade.Instance.SendRequest(Facade.Instance.GetRequest("offer"));
 			game.RunUntil(() => Player.Find("chrome/BeginnerOffer") != null);
-			Run(game, "click chrome/BeginnerOffer");
+			game.Do("click chrome/BeginnerOffer");
 			Assert.Equal("1.  300 Gems 2.  Dwarf King x 1 3.  Arena Ticket x 2 4.  AP Refill x 2 5.  BP Refill x 2 ", Text("itemName").Replace("\n", " "));
 			Assert.Equal("1h", Text("HourValue"));
 			Assert.Equal("02m", Text("MinuteValue"));
 			string second = Text("SecondValue");
 			game.RunUntil(() => Text("SecondValue") != second, 3);
-			Run(game, "click GemShop");
+			game.Do("click GemShop");
 			Assert.Equal("payouts", game.server.requests.Last());
 			Assert.Equal("chrome", Top());
-			Run(game, "click chrome/BeginnerOffer");
-			Run(game, "click CloseBtn");
+			game.Do("click chrome/BeginnerOffer");
+			game.Do("click CloseBtn");
 			Assert.Equal("chrome", Top());
 		}
 
@@ -201,9 +187,9 @@ namespace Game.Tests
 		public void LevelUpPopupShowsLevelRewardsPointsAndSlots()
 		{
 			using var game = Home();
-			Run(game, "click Chrome_Inventory");
-			Run(game, "click card_tab_btn");
-			Run(game, "click recent");
+			game.Do("click Chrome_Inventory");
+			game.Do("click card_tab_btn");
+			game.Do("click recent");
 			game.RunUntil(() => Player.Find("levelup") != null);
 			Assert.Equal("6", Text("lv_level_text"));
 			Assert.Null(Player.Find("showitem1"));
@@ -212,7 +198,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Gems", "AP Potion", "Gold" }, Enumerable.Range(1, 3).Select(i => Text("showitem" + i + "/ItemName")));
 			Assert.Equal("1", Text("lv_tianfu_text"));
 			Assert.Equal("5", Text("lv_unlock_num"));
-			Run(game, "click lv_main");
+			game.Do("click lv_main");
 			Assert.Null(Player.Find("levelup"));
 			Assert.Contains("GameState not registered: ApplyPoint", game.errors);
 		}
@@ -235,7 +221,7 @@ namespace Game.Tests
 			Facade.Instance.emitter.On<object>("FTE_Event_Msg", e => sent.Add(e));
 			Facade.Instance.SendRequest(Facade.Instance.GetRequest("lv"));
 			game.RunUntil(() => Player.Find("lv_main") != null);
-			Run(game, "click lv_main");
+			game.Do("click lv_main");
 			Assert.Equal(unlock == null ? new object[0] : new object[] { unlock }, sent);
 		}
 
@@ -252,7 +238,7 @@ namespace Game.Tests
 				Player.Execute("send levelup OnAnimationEnd levelup1");
 				game.RunUntil(() => Player.Find("lv_tianfu_text") != null);
 				shown.Add(Text("lv_tianfu_text"));
-				Run(game, "click lv_main");
+				game.Do("click lv_main");
 			}
 			Assert.Equal(new[] { "1", "2" }, shown);
 			Assert.Equal("chrome", Top());
@@ -262,9 +248,9 @@ namespace Game.Tests
 		public void ScreensSetTheBackgroundArtAndHomeTakesItAway()
 		{
 			using var game = Home();
-			Run(game, "click MAIL");
+			game.Do("click MAIL");
 			Assert.Equal("Art/Common/background/common_bg", Player.Find("background/ID_BackGround").GetComponent<UINode>().data);
-			Run(game, "click back");
+			game.Do("click back");
 			Assert.Null(Player.Find("background"));
 		}
 	}

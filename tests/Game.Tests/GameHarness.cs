@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using FC;
+using FC.UI;
 using UnityEngine;
 using Xunit;
 
@@ -41,11 +43,38 @@ namespace Game.Tests
 		public void Boot()
 		{
 			GameStateLoading.Reset();
+			NewRun();
 			new GameObject("AppMgr").AddComponent<AppMgr>();
 			Facade.Instance.apiEndPoint.url = server.url;
 			AppMgr.Instance.config["otaUrl"] = server.url.Replace("/api", "/ota/");
 			RunUntil(() => server.requests.Contains("login") && Facade.Instance.apiEndPoint.pending == 0);
 		}
+
+		/// <summary>Boots, then runs until home shows and its first updateSeed is answered.</summary>
+		public GameHarness Home()
+		{
+			Boot();
+			RunUntil(() => server.requests.Contains("updateSeed") && Facade.Instance.apiEndPoint.pending == 0 && UnityPlayer.Player.Find("chrome") != null);
+			return this;
+		}
+
+		/// <summary>Chrome's once-a-run statics (the 90 s updateSeed timer, the offer shown) start over, as in a new run of the game.</summary>
+		public static void NewRun()
+		{
+			System.Type chrome = typeof(AppMgr).Assembly.GetType("GameStateChrome");
+			chrome.GetField("m_updateSeedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1e8f);
+			chrome.GetField("beginnerOfferHaveShowed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		}
+
+		/// <summary>Runs one host command, then frames until every request is answered.</summary>
+		public void Do(string line)
+		{
+			UnityPlayer.Player.Execute(line);
+			RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
+		}
+
+		public static string Text(string name) { return UnityPlayer.Player.Find(name).GetComponent<UILabel>().text; }
+		public static string Top() { return Facade.Instance.stateManager.GetTopStateName(); }
 
 		public void RunUntil(Func<bool> done, float seconds = 10f)
 		{

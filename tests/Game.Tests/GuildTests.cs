@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
@@ -44,8 +45,6 @@ namespace Game.Tests
 		}
 		static void Click(GameHarness game, string name) { Player.Click(name); Settle(game); }
 		static void Type(GameHarness game, string name, string text) { Player.Type(name, text); Settle(game); }
-		static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
-		static string Top() { return Facade.Instance.stateManager.GetTopStateName(); }
 		static JToken Sent(GameHarness game, string cmd) { return game.server.bodies.Last(b => (string)b["cmd"] == cmd)["data"]; }
 		static string[] Texts(string name)
 		{

@@ -6,27 +6,19 @@ using FC.UI;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
 	// The bag (issue 9): items tab, use, chests, gift box, back.
 	public class InventoryTests
 	{
-		// Runs one host command, then frames until every request is answered.
-		internal static void Do(GameHarness game, string line)
-		{
-			Player.Execute(line);
-			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
-		}
-
-		internal static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
-
 		static void OpenBag(GameHarness game)
 		{
 			game.Boot();
 			GameStateLoading.progress = 1;
 			game.RunUntil(() => Player.Find("Chrome_Inventory") != null);
-			Do(game, "click Chrome_Inventory");
+			game.Do("click Chrome_Inventory");
 		}
 
 		// What each cell of the grid shows: its count, or "-" when empty.
@@ -56,7 +48,7 @@ namespace Game.Tests
 			Assert.Equal("7/20", Text("iv_info"));
 			Assert.Equal("5000", Text("iv_info_gold"));
 			Assert.Null(Player.Find("iv_select_item"));
-			Do(game, "click iv_item_root/item[1]");
+			game.Do("click iv_item_root/item[1]");
 			Assert.Equal("AP Potion", Text("iv_select_name"));
 			Assert.Equal("Refills your AP.", Text("iv_select_intro"));
 			Assert.Equal("AP Potion", Text("iv_select_item/ItemName"));
@@ -80,11 +72,11 @@ namespace Game.Tests
 		{
 			using var game = new GameHarness();
 			OpenBag(game);
-			Do(game, "click iv_item_root/item[0]");
-			Do(game, "click iv_use_button");
+			game.Do("click iv_item_root/item[0]");
+			game.Do("click iv_use_button");
 			Assert.Equal(new[] { "{\"itemId\":\"1\"}" }, Sent(game, "inventoryUse"));
 			Assert.StartsWith("2,", Cells());
-			Do(game, "click iv_use_button");
+			game.Do("click iv_use_button");
 			Assert.Single(Sent(game, "inventoryUse"));
 			Assert.Equal("Your BP is already full.", Text("confirmDialoge/ConfirmDialoge_Desc"));
 		}
@@ -100,8 +92,8 @@ namespace Game.Tests
 			using var game = new GameHarness();
 			OpenBag(game);
 			if (apFull) GameState.GetDataStore("playerinfo").SetValue("curAP", 20);
-			Do(game, "click iv_item_root/item[" + cell + "]");
-			Do(game, "click iv_use_button");
+			game.Do("click iv_item_root/item[" + cell + "]");
+			game.Do("click iv_use_button");
 			Assert.Equal(sends, Sent(game, "inventoryUse").Count == 1);
 			Assert.Equal(apFull, Player.Find("confirmDialoge") != null);
 		}
@@ -112,21 +104,21 @@ namespace Game.Tests
 			using var game = new GameHarness("inventoryUse", "{\"events\":[{\"id\":\"openChest\",\"data\":{\"assets\":["
 				+ "{\"type\":1,\"subType\":4,\"count\":2},{\"type\":2,\"subType\":12001,\"count\":1}]}}]}");
 			OpenBag(game);
-			Do(game, "click iv_item_root/item[6]");
-			Do(game, "click iv_use_button");
+			game.Do("click iv_item_root/item[6]");
+			game.Do("click iv_use_button");
 			Assert.Equal("inventoryeffect", Facade.Instance.stateManager.GetTopStateName());
 			Assert.Null(Player.Find("itemroot"));
 			Assert.Null(Player.Find("menu"));
-			Do(game, "send boxroot OnAnimationEnd open");
+			game.Do("send boxroot OnAnimationEnd open");
 			Assert.Equal("Summon Stone", Text("itemroot/ItemName"));
 			Assert.Equal("x2", Text("itemroot/ItemCount"));
-			Do(game, "click itempanel");
+			game.Do("click itempanel");
 			Assert.Equal("Summon Stone", Text("itemroot/ItemName"));
 			Player.Wait(1.1f);
-			Do(game, "click itempanel");
+			game.Do("click itempanel");
 			Assert.Equal("Cleric", Text("itemroot/ItemName"));
 			Player.Wait(1.1f);
-			Do(game, "click itempanel");
+			game.Do("click itempanel");
 			Assert.Equal("inventory", Facade.Instance.stateManager.GetTopStateName());
 			Assert.NotNull(Player.Find("iv_item_root"));
 			Assert.NotNull(Player.Find("menu/back"));
@@ -138,19 +130,19 @@ namespace Game.Tests
 			using var game = new GameHarness();
 			OpenBag(game);
 			GameState.GetDataStore("giftbox").SetValue("gifts[0].getTime", FC.Time.Now - 3600 + 30);
-			Do(game, "click card_tab_btn");
+			game.Do("click card_tab_btn");
 			Assert.Equal(30, Cells().Split(',').Length);
 			Assert.StartsWith("1,1,-", Cells());
 			Assert.Equal("Collect", Text("iv_use_text"));
-			Do(game, "click iv_item_root/item[0]");
+			game.Do("click iv_item_root/item[0]");
 			Assert.Equal("Cleric", Text("iv_select_name"));
 			Player.Wait(1.1f);
 			Assert.Equal("167h", Text("HourValue"));
 			Assert.Equal("00m", Text("MinuteValue"));
-			Do(game, "click iv_use_button");
+			game.Do("click iv_use_button");
 			Assert.Equal(new[] { "{\"giftGid\":\"101\"}" }, Sent(game, "receiveGift"));
 			Assert.StartsWith("1,-", Cells());
-			Do(game, "click menu/recent");
+			game.Do("click menu/recent");
 			Assert.Contains("receiveAllGifts", game.server.requests);
 			Assert.StartsWith("-,-", Cells());
 		}
@@ -161,11 +153,11 @@ namespace Game.Tests
 			using var game = new GameHarness();
 			OpenBag(game);
 			GameState.GetDataStore("playerinfo").SetValue("curCard", 999);
-			Do(game, "click card_tab_btn");
-			Do(game, "click iv_item_root/item[0]");
-			Do(game, "click iv_use_button");
-			Do(game, "click ButtonOK");
-			Do(game, "click menu/recent");
+			game.Do("click card_tab_btn");
+			game.Do("click iv_item_root/item[0]");
+			game.Do("click iv_use_button");
+			game.Do("click ButtonOK");
+			game.Do("click menu/recent");
 			Assert.DoesNotContain("receiveGift", game.server.requests);
 			Assert.DoesNotContain("receiveAllGifts", game.server.requests);
 			Assert.Equal("Your card slots are full.", Text("confirmDialoge/ConfirmDialoge_Desc"));
@@ -178,7 +170,7 @@ namespace Game.Tests
 		{
 			using var game = new GameHarness();
 			OpenBag(game);
-			Do(game, "click " + button);
+			game.Do("click " + button);
 			Assert.Equal("chrome", Facade.Instance.stateManager.GetTopStateName());
 			Assert.Null(Player.Find("inventory"));
 			Assert.NotNull(Player.Find("Chrome_Inventory"));

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
@@ -24,23 +25,6 @@ namespace Game.Tests
 	// The mail screen (issue 15): tabs, lists, selection, delete, the sent store, updateSeed and the home badge.
 	public class MailTests
 	{
-		static void Do(GameHarness game, string line) { InventoryTests.Do(game, line); }
-
-		static string Text(string name) { return InventoryTests.Text(name); }
-
-		// Boots to home and lets the first updateSeed come back (its 90 s timer is static, so it is rewound per test).
-		static void Home(GameHarness game)
-		{
-			RewindSeedTimer();
-			game.Boot();
-			GameStateLoading.progress = 1;
-			game.RunUntil(() => game.server.requests.Contains("updateSeed") && Facade.Instance.apiEndPoint.pending == 0 && Player.Find("MAIL") != null);
-		}
-
-		static void RewindSeedTimer()
-		{
-			typeof(AppMgr).Assembly.GetType("GameStateChrome").GetField("m_updateSeedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1e8f);
-		}
 
 		// A row as "from|subject|read or unread|picture or logo".
 		static string Row(int i)
@@ -71,9 +55,9 @@ namespace Game.Tests
 		public void HomeBadgeCountsUnreadAndTheMailButtonOpensMail()
 		{
 			using var game = new GameHarness();
-			Home(game);
+			game.Home();
 			Assert.Equal("3", Text("MAIL/mailTip/MailCount"));
-			Do(game, "click MAIL");
+			game.Do("click MAIL");
 			Assert.Equal("mail", Facade.Instance.stateManager.GetTopStateName());
 			Assert.NotNull(Row(1));
 			Assert.Null(Player.Find("NoMail"));
@@ -87,9 +71,9 @@ namespace Game.Tests
 		public void EachTabListsItsRows(string tab, string row0, string row1)
 		{
 			using var game = new GameHarness();
-			Home(game);
-			Do(game, "click MAIL");
-			Do(game, "click " + tab);
+			game.Home();
+			game.Do("click MAIL");
+			game.Do("click " + tab);
 			Assert.Equal(row0, Row(0));
 			Assert.Equal(row1, Row(1));
 			Assert.Null(Row(2));
@@ -103,9 +87,9 @@ namespace Game.Tests
 		public void NotificationTextsAreFilledFromTheirActors(string notification, string shown)
 		{
 			using var game = new GameHarness("updateSeed", "{\"events\":[{\"id\":\"updateSeed\",\"data\":{\"notifiactions\":[" + notification + "]}}]}");
-			Home(game);
-			Do(game, "click MAIL");
-			Do(game, "click NotificationsTab");
+			game.Home();
+			game.Do("click MAIL");
+			game.Do("click NotificationsTab");
 			Assert.StartsWith(shown + "|", Row(0));
 		}
 
@@ -113,21 +97,21 @@ namespace Game.Tests
 		public void CheckboxesSelectAndDeleteRemovesTheSelectedFromTheStore()
 		{
 			using var game = new GameHarness();
-			Home(game);
-			Do(game, "click MAIL");
+			game.Home();
+			game.Do("click MAIL");
 			Assert.Null(Player.Find("DeleteBtn"));
-			Do(game, "click ClickCheckBox[1]");
+			game.Do("click ClickCheckBox[1]");
 			Assert.NotNull(Player.Find("CheckOKSprite"));
 			Assert.NotNull(Player.Find("DeleteBtn"));
-			Do(game, "click ClickCheckBox[1]");
+			game.Do("click ClickCheckBox[1]");
 			Assert.Null(Player.Find("DeleteBtn"));
-			Do(game, "click ClickCheckBox[1]");
-			Do(game, "click DeleteBtn");
+			game.Do("click ClickCheckBox[1]");
+			game.Do("click DeleteBtn");
 			Assert.Equal(new[] { 2 }, ((MailListVO)GameState.GetDataStore("ds_mailListRecv").GetValue("")).mails.Select(m => m.mailId));
 			Assert.Null(Row(1));
 			Assert.Null(Player.Find("DeleteBtn"));
-			Do(game, "click ClickCheckBox[0]");
-			Do(game, "click DeleteBtn");
+			game.Do("click ClickCheckBox[0]");
+			game.Do("click DeleteBtn");
 			Assert.NotNull(Player.Find("NoMail"));
 		}
 
@@ -138,12 +122,12 @@ namespace Game.Tests
 		public void ATapOnARowPushesItsDetailScreen(string tab, string screen, int id)
 		{
 			using var game = new GameHarness();
-			Home(game);
+			game.Home();
 			var probe = new MailInfoProbe(screen);
 			Facade.Instance.stateManager.RegisterState(probe);
-			Do(game, "click MAIL");
-			Do(game, "click " + tab);
-			Do(game, "click MailList/row[0]");
+			game.Do("click MAIL");
+			game.Do("click " + tab);
+			game.Do("click MailList/row[0]");
 			Assert.Equal(screen, Facade.Instance.stateManager.GetTopStateName());
 			if (probe.entered is NotificationItemDataLink.ParamObj n)
 				Assert.Equal((id, 0), (((NotificationItemVO)n.param1).nid, (int)n.param2));
@@ -194,8 +178,8 @@ namespace Game.Tests
 		public void UpdateSeedCarriesTheHighestMailIdsKnown()
 		{
 			using var game = new GameHarness();
-			Home(game);
-			RewindSeedTimer();
+			game.Home();
+			GameHarness.NewRun();
 			game.RunUntil(() => game.server.requests.Count(r => r == "updateSeed") == 2);
 			var seeds = game.server.bodies.Where(b => (string)b["cmd"] == "updateSeed").Select(b => b["data"]).ToList();
 			Assert.Equal((0, 0), ((int)seeds[0]["mailMaxId"], (int)seeds[0]["attachmentMaxId"]));
@@ -209,14 +193,14 @@ namespace Game.Tests
 			using var game = new GameHarness("updateSeed", new JObject { ["events"] = new JArray(new JObject { ["id"] = "updateSeed", ["data"] = new JObject {
 				["mails"] = mails, ["attachments"] = new JArray(new JObject { ["mailId"] = 1, ["status"] = 1 }),
 				["notifiactions"] = new JArray(new JObject { ["nid"] = 1, ["status"] = 0 }) } }) }.ToString());
-			Home(game);
+			game.Home();
 			Mail(GameStateMail.ECheckType.Sent).AddData(Vo(1));
 			Assert.Equal(11, MailManager.Instance.GetAllUnreadCount());
 			Assert.Equal("9+", Text("MAIL/mailTip/MailCount"));
 			for (int i = 1; i <= 10; i++) Mail(GameStateMail.ECheckType.Messages).SetReaded(i);
 			Mail(GameStateMail.ECheckType.Notifications).SetReaded(1);
-			Do(game, "click MAIL");
-			Do(game, "click menu/back");
+			game.Do("click MAIL");
+			game.Do("click menu/back");
 			Assert.NotNull(Player.Find("MAIL"));
 			Assert.Null(Player.Find("mailTip"));
 		}

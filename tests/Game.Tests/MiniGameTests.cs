@@ -7,6 +7,7 @@ using FC.UI;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
@@ -21,15 +22,7 @@ namespace Game.Tests
 				+ "\"reward\":[{\"type\":1,\"subType\":4,\"count\":2},{\"type\":1,\"subType\":2,\"count\":1},{\"type\":1,\"subType\":1,\"count\":1}]}}]}";
 		}
 
-		/// <summary>Home after its updateSeed reply. Chrome times updateSeed (once in 90 s) with a static, which a new boot starts again.</summary>
-		static GameHarness Home(params string[] replies)
-		{
-			typeof(AppMgr).Assembly.GetType("GameStateChrome").GetField("m_updateSeedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1e8f);
-			var game = new GameHarness(replies);
-			game.Boot();
-			game.RunUntil(() => game.server.requests.Contains("updateSeed") && Facade.Instance.apiEndPoint.pending == 0);
-			return game;
-		}
+		static GameHarness Home(params string[] replies) { return new GameHarness(replies).Home(); }
 
 		static GameHarness MiniGame(params string[] replies)
 		{
@@ -37,11 +30,6 @@ namespace Game.Tests
 			Player.Click("miniGameCkick");
 			game.RunUntil(() => Player.Find("playAni[2]") != null);
 			return game;
-		}
-
-		static string Label(string name)
-		{
-			return Player.Find(name).GetComponent<UILabel>().text;
 		}
 
 		static int Sent(GameHarness game, string cmd, string key)
@@ -84,12 +72,16 @@ namespace Game.Tests
 			{
 				if (Player.Find("OTALoading") != null)
 				{
-					texts.Add(Label("OTALoading/ID_ProgressText"));
+					texts.Add(Text("OTALoading/ID_ProgressText"));
 					progress = Mathf.Max(progress, Player.Find("OTALoading/ID_Progress").GetComponent<UIProgressBar>().progress);
 				}
 				return Player.Find("miniGame") != null;
 			});
-			Assert.Equal(new[] { "0 / 4", "1 / 4", "2 / 4", "3 / 4" }, texts.Where(t => t.Length > 0).Distinct());
+			// a frame shows the count of files done so far: one frame may see more than one file come
+			List<string> shown = texts.Where(t => t.Length > 0).Distinct().ToList();
+			Assert.NotEmpty(shown);
+			Assert.All(shown, t => Assert.Matches("^[0-3] / 4$", t));
+			Assert.Equal(shown.OrderBy(t => t), shown);
 			Assert.True(progress > 0);
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "OTA", "default", "ArtOTA/PortraitAD/1")));
 			Assert.Null(Player.Find("OTALoading"));
@@ -114,9 +106,9 @@ namespace Game.Tests
 			Facade.Instance.dataStoreManager.GetDataStore("inventory").SetValue("assets[5].count", tokens);
 			Facade.Instance.dataStoreManager.GetDataStore("playerinfo").SetValue("gems", gems);
 			Assert.Equal(3, Player.Find("ID_Option").GetComponent<UIGrid>().count);
-			Assert.Equal(info, Label("cose_Info"));
-			Assert.Equal(cost, Label("cose_num"));
-			Assert.Equal(tokens.ToString(), Label("ID_Cost"));
+			Assert.Equal(info, Text("cose_Info"));
+			Assert.Equal(cost, Text("cose_num"));
+			Assert.Equal(tokens.ToString(), Text("ID_Cost"));
 			Assert.Equal(tokens == 0, Player.Find("ID_ResIcon/icon") != null);
 			game.RunUntil(() => Enumerable.Range(0, 3).Any(i => Player.Find("ID_Ani[" + i + "]").GetComponent<UITweenRotation>().enabled));
 			OpenChests(game);
@@ -133,8 +125,8 @@ namespace Game.Tests
 		{
 			using var game = MiniGame();
 			Confirm(game);
-			Assert.Equal("Summon Stone", Label("titleLabel"));
-			Assert.Equal("Pays for a Premium Summon.", Label("rewardDesp"));
+			Assert.Equal("Summon Stone", Text("titleLabel"));
+			Assert.Equal("Pays for a Premium Summon.", Text("rewardDesp"));
 			Assert.Contains("ItemCount [UILabel] text=x2", Player.Dump("awardref"));
 			Player.Click(keep ? "savebtn" : "cancelbtn");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
@@ -142,11 +134,11 @@ namespace Game.Tests
 			if (keep)
 			{
 				Assert.Null(Player.Find("MiniGameConfirm"));
-				Assert.Equal("The reward is yours.", Label("confirmDialoge/ConfirmDialoge_Desc"));
+				Assert.Equal("The reward is yours.", Text("confirmDialoge/ConfirmDialoge_Desc"));
 				return;
 			}
-			Assert.Equal("Reward dismissed", Label("titleLabel"));
-			Assert.Equal("A token is back. 2 more for your next free play.", Label("infotip"));
+			Assert.Equal("Reward dismissed", Text("titleLabel"));
+			Assert.Equal("A token is back. 2 more for your next free play.", Text("infotip"));
 			Player.Click("okbtn");
 			Assert.Null(Player.Find("MiniGameConfirm"));
 			Assert.NotNull(Player.Find("aniToken"));
@@ -200,7 +192,7 @@ namespace Game.Tests
 			Facade.Instance.dataStoreManager.GetDataStore("inventory").SetValue("assets[5].count", tokens);
 			Player.Click("cancelbtn");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
-			Assert.Equal("A token is back. " + needed + " more for your next free play.", Label("infotip"));
+			Assert.Equal("A token is back. " + needed + " more for your next free play.", Text("infotip"));
 		}
 	}
 }

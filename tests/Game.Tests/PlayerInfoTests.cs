@@ -5,14 +5,13 @@ using FC.UI;
 using UnityEngine;
 using UnityPlayer;
 using Xunit;
+using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
 	// Issue 7: own and other player's profile, rename, the item prompt and help.
 	public class PlayerInfoTests
 	{
-		static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
-		static string Top() { return Facade.Instance.stateManager.GetTopStateName(); }
 
 		static void Click(GameHarness game, string name)
 		{
