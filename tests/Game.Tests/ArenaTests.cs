@@ -51,12 +51,6 @@ namespace Game.Tests
 			return game;
 		}
 
-		static JToken Sent(GameHarness game, string cmd)
-		{
-			JObject body = game.server.bodies.FindLast(b => (string)b["cmd"] == cmd);
-			return body != null ? body["data"] : null;
-		}
-
 		static List<string> Record(string state)
 		{
 			var log = new List<string>();
@@ -120,8 +114,8 @@ namespace Game.Tests
 			Player.Click(row);
 			Player.Click(child == 1 ? "EnterSmallArena" : "NeedPayEnter");
 			game.RunUntil(() => Player.Find("smallArena") != null);
-			Assert.Equal(1, (int)Sent(game, "enterSmallArena")["bigArena"]);
-			Assert.Equal(child, (int)Sent(game, "enterSmallArena")["childArena"]);
+			Assert.Equal(1, (int)game.Sent("enterSmallArena")["bigArena"]);
+			Assert.Equal(child, (int)game.Sent("enterSmallArena")["childArena"]);
 			Assert.Null(Player.Find("arenaLobby"));
 		}
 
@@ -160,7 +154,7 @@ namespace Game.Tests
 
 			Player.Click("Battle");
 			game.RunUntil(() => Player.Find("versus") != null);
-			Assert.Equal(new[] { "20002", "1", "1" }, new[] { (string)Sent(game, "getVSInfo")["player"], (string)Sent(game, "getVSInfo")["bigArena"], (string)Sent(game, "getVSInfo")["childArena"] });
+			Assert.Equal(new[] { "20002", "1", "1" }, new[] { (string)game.Sent("getVSInfo")["player"], (string)game.Sent("getVSInfo")["bigArena"], (string)game.Sent("getVSInfo")["childArena"] });
 			Player.Click("retreat");
 			Assert.NotNull(Player.Find("smallArena"));
 
@@ -168,8 +162,8 @@ namespace Game.Tests
 			Assert.Equal("Item/9", Ui("ItemIcon").data);
 			Player.Click("CancelBtn");
 			Player.Click("ladder");
-			game.RunUntil(() => Sent(game, "getArenaRankList") != null);
-			Assert.Equal(1, (int)Sent(game, "getArenaRankList")["bigArena"]);
+			game.RunUntil(() => game.Sent("getArenaRankList") != null);
+			Assert.Equal(1, (int)game.Sent("getArenaRankList")["bigArena"]);
 			Player.Click("refresh");
 			Assert.NotNull(Player.Find("SmallArenaRefresh"));
 			Player.Click("CloseBtn");
@@ -189,11 +183,11 @@ namespace Game.Tests
 			Assert.Equal("0", Text("GemNum"));
 			Player.Click("Refresh");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0 && Text("RivalList[0]:RivalName") == "Tristan");
-			Assert.Equal(1, (int)Sent(game, "refreshSmallArena")["bigArena"]);
+			Assert.Equal(1, (int)game.Sent("refreshSmallArena")["bigArena"]);
 			Assert.Null(Player.Find("SmallArenaRefresh"));
 			Player.Click("ladder");
-			game.RunUntil(() => Sent(game, "getArenaRankList") != null);
-			Assert.Equal(1, (int)Sent(game, "getArenaRankList")["bigArena"]);
+			game.RunUntil(() => game.Sent("getArenaRankList") != null);
+			Assert.Equal(1, (int)game.Sent("getArenaRankList")["bigArena"]);
 		}
 
 		[Theory]
@@ -264,9 +258,9 @@ namespace Game.Tests
 			if (expect == "itemUse") Player.Click("OKBtn");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
 			Assert.Equal(expect != null && expect.EndsWith("."), battle.Count == 0);
-			if (expect == "itemUse") Assert.Equal(PropertyUtil.bpItemID, (int)Sent(game, "itemUse")["itemId"]);
+			if (expect == "itemUse") Assert.Equal(PropertyUtil.bpItemID, (int)game.Sent("itemUse")["itemId"]);
 			else if (expect != null) Assert.Equal(expect, Text("ConfirmDialoge_Desc"));
-			else Assert.Null(Sent(game, "itemUse"));
+			else Assert.Null(game.Sent("itemUse"));
 		}
 	}
 }

@@ -73,6 +73,13 @@ namespace Game.Tests
 			RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
 		}
 
+		/// <summary>The data of the last request cmd that the server got, or null.</summary>
+		public Newtonsoft.Json.Linq.JToken Sent(string cmd)
+		{
+			Newtonsoft.Json.Linq.JObject body = server.bodies.FindLast(b => (string)b["cmd"] == cmd);
+			return body != null ? body["data"] : null;
+		}
+
 		public static string Text(string name) { return UnityPlayer.Player.Find(name).GetComponent<UILabel>().text; }
 		public static string Top() { return Facade.Instance.stateManager.GetTopStateName(); }
 

@@ -43,9 +43,8 @@ namespace Game.Tests
 			Engine.Step(Player.FrameTime);
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
 		}
-		static void Click(GameHarness game, string name) { Player.Click(name); Settle(game); }
+		static void Click(GameHarness game, string name) { game.Do("click " + name); }
 		static void Type(GameHarness game, string name, string text) { Player.Type(name, text); Settle(game); }
-		static JToken Sent(GameHarness game, string cmd) { return game.server.bodies.Last(b => (string)b["cmd"] == cmd)["data"]; }
 		static string[] Texts(string name)
 		{
 			return Enumerable.Range(0, 50).Select(i => Player.Find(name + "[" + i + "]")).TakeWhile(go => go != null).Select(go => go.GetComponent<UILabel>().text).ToArray();
@@ -75,10 +74,10 @@ namespace Game.Tests
 			Type(game, "DescTextBg", "Hi all");
 			Click(game, "InviteCheckBox");
 			Click(game, "createBtn");
-			Assert.Equal(JObject.Parse("{name:'Newcomers',description:'Hi all',type:3}"), Sent(game, "createGuild"));
+			Assert.Equal(JObject.Parse("{name:'Newcomers',description:'Hi all',type:3}"), game.Sent("createGuild"));
 			Assert.Equal("GuildEditCrest", Top());
 			Click(game, "GuildEditCrest/CloseBtn");
-			Assert.Equal("1", (string)Sent(game, "editCrest")["crestShapeId"]);
+			Assert.Equal("1", (string)game.Sent("editCrest")["crestShapeId"]);
 			Assert.Equal("GuildMain", Top());
 		}
 
@@ -118,7 +117,7 @@ namespace Game.Tests
 			Assert.Equal("3", Player.Find("CrestPreview/shapeAtlas").GetComponent<UISpriteAtlas>().spriteName);
 			Assert.Equal(new Color(40 / 255f, 80 / 255f, 200 / 255f, 1), Player.Find("CrestPreview/styleAtlas").GetComponent<UINode>().color);
 			Click(game, "SaveBtn");
-			Assert.Equal(JObject.Parse("{crestShapeId:'3',crestStyleId:'2',crestBaseColor:'2',crestPrimaryColor:'6',crestEmblem:'3'}"), Sent(game, "editCrest"));
+			Assert.Equal(JObject.Parse("{crestShapeId:'3',crestStyleId:'2',crestBaseColor:'2',crestPrimaryColor:'6',crestEmblem:'3'}"), game.Sent("editCrest"));
 			Assert.Equal("GuildMain", Top());
 		}
 
@@ -127,10 +126,10 @@ namespace Game.Tests
 		{
 			using var game = Guild("getGuild", noGuild);
 			Click(game, "GuildGate/JoinBtn");
-			Assert.Equal("2", (string)Sent(game, "lookupGuild")["count"]);
+			Assert.Equal("2", (string)game.Sent("lookupGuild")["count"]);
 			Assert.Equal(new[] { "Wolves", "Ravens" }, Texts("GuildItemList/name"));
 			Click(game, "GuildItemList/Showmore");
-			Assert.Equal("1", (string)Sent(game, "lookupGuild")["page"]);
+			Assert.Equal("1", (string)game.Sent("lookupGuild")["page"]);
 			Assert.Equal(new[] { "Wolves", "Ravens", "Wolves", "Ravens" }, Texts("GuildItemList/name"));
 			Type(game, "NameTextBg", "Ra!");
 			Click(game, "GuildJoin/CreateBtn");
@@ -138,15 +137,15 @@ namespace Game.Tests
 			Click(game, "ButtonOK");
 			Type(game, "NameTextBg", "Ra");
 			Click(game, "GuildJoin/CreateBtn");
-			Assert.Equal("Ra", (string)Sent(game, "lookupGuild")["prefix"]);
+			Assert.Equal("Ra", (string)game.Sent("lookupGuild")["prefix"]);
 			Assert.Equal(new[] { "Wolves", "Ravens" }, Texts("GuildItemList/name"));
 			Click(game, "NormalPal[1]");
 			Assert.Equal("Request", Text("Join_label"));
 			Click(game, "DetailInfo/JoinBtn");
-			Assert.Equal("3", (string)Sent(game, "request")["guildId"]);
+			Assert.Equal("3", (string)game.Sent("request")["guildId"]);
 			Click(game, "NormalPal[0]");
 			Click(game, "DetailInfo/JoinBtn");
-			Assert.Equal("2", (string)Sent(game, "join")["guildId"]);
+			Assert.Equal("2", (string)game.Sent("join")["guildId"]);
 			Assert.Equal("GuildMain", Top());
 			Assert.Equal("Wolves", Text("Title_GuildName"));
 		}
@@ -161,7 +160,7 @@ namespace Game.Tests
 			Type(game, "AnnounceLabel", "Raid tonight");
 			Assert.DoesNotContain("editAnnouncement", game.server.requests);
 			Click(game, "MembersBtn");
-			Assert.Equal(JObject.Parse("{guildId:'1',announcement:'Raid tonight'}"), Sent(game, "editAnnouncement"));
+			Assert.Equal(JObject.Parse("{guildId:'1',announcement:'Raid tonight'}"), game.Sent("editAnnouncement"));
 		}
 
 		[Fact]
@@ -175,19 +174,19 @@ namespace Game.Tests
 			Click(game, "action0_Btn");
 			Click(game, "action2_Btn");
 			Click(game, "action3_Btn");
-			Assert.Equal(new[] { 10002, 10002, 10002 }, new[] { "kick", "demote", "promote" }.Select(c => (int)Sent(game, c)["to"]));
+			Assert.Equal(new[] { 10002, 10002, 10002 }, new[] { "kick", "demote", "promote" }.Select(c => (int)game.Sent(c)["to"]));
 			Click(game, "action4_Btn");
 			Assert.Contains(game.errors, e => e.Contains("newMessage"));
 			Assert.Null(Player.Find("member_ActionBar"));
 			Click(game, "member[1]");
 			Click(game, "action1_Btn");
-			Assert.Equal("10002", (string)Sent(game, "getOtherInfo")["other"]);
+			Assert.Equal("10002", (string)game.Sent("getOtherInfo")["other"]);
 			Assert.Equal("playerInfo", Top());
 			Assert.Equal("Aria", Text("PalyerInfo_Name"));
 			Facade.Instance.stateManager.PopState();
 			Click(game, "member[1]");
 			Click(game, "action5_Btn");
-			Assert.Equal("10002", (string)Sent(game, "getVSInfo")["playerGuild"]);
+			Assert.Equal("10002", (string)game.Sent("getVSInfo")["playerGuild"]);
 		}
 
 		[Theory]
@@ -231,11 +230,11 @@ namespace Game.Tests
 		{
 			using var game = Guild("lookupGuild", Lookup(1, 16, 1));
 			Click(game, "LeaderBtn");
-			Assert.Equal(JObject.Parse("{prefix:'',page:0,count:16,searchType:1}"), Sent(game, "lookupGuild"));
+			Assert.Equal(JObject.Parse("{prefix:'',page:0,count:16,searchType:1}"), game.Sent("lookupGuild"));
 			Assert.Equal(Enumerable.Range(1, 16).Select(i => "G" + i), Texts("LeaderBoardItemList/name"));
 			File.WriteAllText(Path.Combine(game.server.dataDirs[0], "lookupGuild.json"), Lookup(17, 3, 2));
 			Click(game, "LeaderBoardItemList/Showmore");
-			Assert.Equal(1, (int)Sent(game, "lookupGuild")["page"]);
+			Assert.Equal(1, (int)game.Sent("lookupGuild")["page"]);
 			Assert.Equal(Enumerable.Range(1, 19).Select(i => "G" + i), Texts("LeaderBoardItemList/name"));
 		}
 
@@ -249,8 +248,8 @@ namespace Game.Tests
 			Type(game, "Op_EliteValue", "Champion");
 			Type(game, "op_DescValue", "Brave");
 			Click(game, "MainBtn");
-			Assert.Equal(JObject.Parse("{joinType:'3',leaderAlias:'Leader',officerAlias:'Officer',eliteAlias:'Champion',memberAlias:'Member'}"), Sent(game, "saveOption"));
-			Assert.Equal(JObject.Parse("{guildId:'1',desc:'Brave'}"), Sent(game, "editDesc"));
+			Assert.Equal(JObject.Parse("{joinType:'3',leaderAlias:'Leader',officerAlias:'Officer',eliteAlias:'Champion',memberAlias:'Member'}"), game.Sent("saveOption"));
+			Assert.Equal(JObject.Parse("{guildId:'1',desc:'Brave'}"), game.Sent("editDesc"));
 			Click(game, "OptionsBtn");
 			Click(game, "op_DisbandBtn");
 			Assert.Equal("Disband the guild? It ends in 24h.", Text("ConfirmDialoge_Desc"));
@@ -298,7 +297,7 @@ namespace Game.Tests
 			Assert.Equal("GuildInvite", Top());
 			Type(game, "NameBg", "Aria");
 			Click(game, "SendBtn");
-			Assert.Equal("Aria", (string)Sent(game, "invite")["name"]);
+			Assert.Equal("Aria", (string)game.Sent("invite")["name"]);
 			Click(game, "GuildInvite/CloseBtn");
 			Assert.Equal("GuildMain", Top());
 		}
