@@ -97,10 +97,24 @@ namespace GameServer
 			Console.WriteLine(cmd + " " + (body["data"] ?? new JObject()).ToString(Newtonsoft.Json.Formatting.None));
 			string reply = Find(cmd + ".json");
 			if (reply != null)
-				Send(ctx, File.ReadAllBytes(reply), "application/json");
+				Send(ctx, Encoding.UTF8.GetBytes(Fill(JObject.Parse(File.ReadAllText(reply)), body["data"] as JObject)
+					.ToString(Newtonsoft.Json.Formatting.None)), "application/json");
 			else
 				Send(ctx, Encoding.UTF8.GetBytes(new JObject(new JProperty("events", new JArray(new JObject(
 					new JProperty("id", cmd), new JProperty("data", new JObject()))))).ToString(Newtonsoft.Json.Formatting.None)), "application/json");
+		}
+
+		// A string "$NAME" in a reply takes the value the request's data sent under NAME, where it sent one.
+		private static JObject Fill(JObject reply, JObject data)
+		{
+			foreach (JValue v in reply.DescendantsAndSelf().OfType<JValue>().ToList())
+			{
+				string s = v.Value as string;
+				JToken sent = s != null && s.StartsWith("$") && data != null ? data[s.Substring(1)] : null;
+				if (sent != null)
+					v.Replace(sent.DeepClone());
+			}
+			return reply;
 		}
 
 		private string Find(string name)

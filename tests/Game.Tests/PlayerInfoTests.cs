@@ -55,15 +55,34 @@ namespace Game.Tests
 		{
 			using var game = Profile();
 			Click(game, "NameEditBtn");
-			Player.Type("ForInput", "Hero");
+			Player.Type("ForInput", "Mira");
 			Engine.Step(Player.FrameTime);
 			Assert.Null(Player.Find("ForInput"));
 			Assert.Equal("Rename Scroll", Text("UserItemPrompt/ItemName"));
 			Click(game, "OKBtn");
-			Assert.Equal("Hero", (string)game.server.bodies.Last(b => (string)b["cmd"] == "changeName")["data"]["name"]);
+			Assert.Equal("Mira", (string)game.Sent("changeName")["name"]);
 			Assert.DoesNotContain("itemUse", game.server.requests);
-			Assert.Equal("Hero", Text("PalyerInfo_Name"));
+			Assert.Equal("Mira", Text("PalyerInfo_Name"));
 			Assert.Null(Player.Find("UserItemPrompt"));
+		}
+
+		// With no scroll, OK buys one; the rename goes on only when the reply leaves the player owning it.
+		[Theory]
+		[InlineData(null, true)]
+		[InlineData("{\"events\":[]}", false)]
+		public void RenameWithoutAScrollBuysOneAndGoesOnOnlyWhenItIsOwned(string buyReply, bool renamed)
+		{
+			using var game = buyReply == null ? new GameHarness() : new GameHarness("itemBuy", buyReply);
+			game.Boot();
+			Click(game, "ProfilePart");
+			Facade.Instance.dataStoreManager.GetDataStore("inventory").SetValue("assets[4].count", 0);
+			Click(game, "NameEditBtn");
+			Player.Type("ForInput", "Mira");
+			Engine.Step(Player.FrameTime);
+			Assert.Equal("30", Text("ItemPrice"));
+			Click(game, "OKBtn");
+			Assert.Equal("{\"itemId\":5,\"count\":1}", game.Sent("itemBuy").ToString(Newtonsoft.Json.Formatting.None));
+			Assert.Equal(renamed, game.server.requests.Contains("changeName"));
 		}
 
 		[Fact]

@@ -20,7 +20,7 @@ namespace Game.Tests
 		static GameHarness NewPlayer(string account, params string[] replies)
 		{
 			JObject login = JObject.Parse(newPlayerLogin);
-			login["events"].Last["data"]["account"] = account;
+			login["events"].First["data"]["account"] = account;
 			var game = new GameHarness(new[] { "login", login.ToString() }.Concat(replies).ToArray());
 			game.Boot();
 			return game;
@@ -249,6 +249,23 @@ namespace Game.Tests
 			Assert.Equal("{\"fteId\":3,\"race\":4}", Sent(game, "completeFTE")["data"].ToString(Formatting.None));
 			Assert.Null(Fte.GetNextStep(3));
 			Assert.True(GameStateFTE.IsInFte);
+		}
+
+		// An online player who chose a race comes back; the login reply's fteStepData says step 140 of stage 1.
+		[Fact]
+		public void AReturningOnlinePlayerResumesAfterTheirStep()
+		{
+			JObject login = JObject.Parse(File.ReadAllText(Path.Combine(GameServer.Server.defaultDataDir, "login.json")));
+			login["events"].First["data"]["account"] = "fte_t";
+			login["events"][1]["data"] = JArray.Parse("[{\"fteId\":1,\"fteStep\":140,\"fteStatus\":0}]");
+			using var game = new GameHarness("login", login.ToString());
+			game.Boot();
+			game.RunUntil(() => Top == "chrome" && Facade.Instance.apiEndPoint.pending == 0);
+			Assert.False(GameStateFTE.IsOfflineFte);
+			Assert.Equal(150, Fte.GetNextStep(1).id);
+			Assert.Null(Player.Find("ID_ClickArea")?.GetComponent<UINodeLockTarget>().targetID);
+			Click("summon");
+			Assert.Equal("SummonItemGrid[0]:Do_Summon", Player.Find("ID_ClickArea").GetComponent<UINodeLockTarget>().targetID);
 		}
 
 		[Fact]

@@ -2,12 +2,14 @@ using FC.Net;
 using FC.State;
 using Newtonsoft.Json.Linq;
 
-// Logs the configured account in; the login reply fills the stores, then the game goes to the home screen.
+// Logs the configured account in; the login reply fills the stores, then, once all its events are handled
+// (the tutorial's steps among them), the game goes to the home screen.
 public class GameStateLogin : GameState
 {
 	public const string StateName = "login";
 	public static string world;
 	public static string account;
+	bool home_;
 
 	public override string id
 	{
@@ -17,9 +19,10 @@ public class GameStateLogin : GameState
 	protected override void OnEnter(object data)
 	{
 		account = data as string;
+		home_ = false;
 		Request request = GetRequest("login");
 		request.AddData("account", account);
-		SendRequest(request);
+		SendRequest(request, r => { if (home_) GotoState("chrome"); });
 	}
 
 	public override bool OnNetEvent(string id, JToken data)
@@ -33,10 +36,7 @@ public class GameStateLogin : GameState
 		PlayerInfoUtil.OnLoginIn();
 		PartyUtil.ClearData();
 		KBFacebookMgr.Instance.Iniliaze();
-		if (!((GameStateFTE)GetState(GameStateFTE.StateName)).ProcessBrokenFTE())
-		{
-			GotoState("chrome");
-		}
+		home_ = !((GameStateFTE)GetState(GameStateFTE.StateName)).ProcessBrokenFTE();
 		return true;
 	}
 }

@@ -10,8 +10,11 @@ public partial class GameStateMiniGame
     {
         if (null == node)
             yield break;
+        CoreOTA ota = CoreOTA.GetInstance("default");
+        if (!ota.ExistBundle(path, string.Empty))
+            yield return Coroutines.Run(ota.DownLoadOTA(path, string.Empty));
         Node<Texture2D> n = new Node<Texture2D>();
-        yield return Coroutines.Run(CoreOTA.GetInstance("default").Load<Texture2D>(path, string.Empty, n));
+        yield return Coroutines.Run(ota.Load<Texture2D>(path, string.Empty, n));
         if (null != n.data)
             node.SetData(n.data);
     }

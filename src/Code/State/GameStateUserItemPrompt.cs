@@ -3,7 +3,8 @@ using FC.State;
 using FC.UI;
 using UnityEngine;
 
-// The item prompt ("UserItemPrompt"): spend count of an item, buying the missing ones with gems first.
+// The item prompt ("UserItemPrompt"): spend count of an item, buying the missing ones with gems first;
+// it goes on after the purchase only when the player then owns the count.
 // With useNow the prompt uses the item itself.
 public class GameStateUserItemPrompt : GameState
 {
@@ -68,7 +69,7 @@ public class GameStateUserItemPrompt : GameState
 		Request request = GetRequest("itemBuy");
 		request.AddData("itemId", d.itemId);
 		request.AddData("count", lack);
-		SendRequest(request, r => Use(d));
+		SendRequest(request, r => { if (PropertyUtil.GetItemCount(d.itemId) >= d.count) Use(d); });
 	}
 
 	void OnCancel(GameObject go)
