@@ -1,4 +1,4 @@
-// Plain stand-in for the game's servers: answers api POSTs with data/<cmd>.json and serves data/ota files.
+// Plain stand-in for the game's servers: answers api POSTs with data/<cmd>.json ("$NAME" strings filled from the request) and serves data/ota files.
 using System;
 using System.Collections.Generic;
 using System.IO;
