@@ -21,9 +21,9 @@ namespace Game.Tests
 			Engine.Step(Player.FrameTime);
 		}
 
-		static GameHarness Profile()
+		static GameHarness Profile(params string[] replies)
 		{
-			var game = new GameHarness();
+			var game = new GameHarness(replies);
 			game.Boot();
 			Click(game, "ProfilePart");
 			return game;
@@ -72,9 +72,7 @@ namespace Game.Tests
 		[InlineData("{\"events\":[]}", false)]
 		public void RenameWithoutAScrollBuysOneAndGoesOnOnlyWhenItIsOwned(string buyReply, bool renamed)
 		{
-			using var game = buyReply == null ? new GameHarness() : new GameHarness("itemBuy", buyReply);
-			game.Boot();
-			Click(game, "ProfilePart");
+			using var game = buyReply == null ? Profile() : Profile("itemBuy", buyReply);
 			Facade.Instance.dataStoreManager.GetDataStore("inventory").SetValue("assets[4].count", 0);
 			Click(game, "NameEditBtn");
 			Player.Type("ForInput", "Mira");
