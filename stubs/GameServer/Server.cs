@@ -69,7 +69,7 @@ namespace GameServer
 					catch (Exception e) { Console.WriteLine("GameServer error: " + e.Message); ctx.Response.StatusCode = 500; }
 					ctx.Response.Close();
 				}
-				catch (Exception) when (!listener_.IsListening) { return; } // stopped while answering
+				catch (Exception) { } // the server stopped, or the player went away, while answering
 			}
 		}
 
