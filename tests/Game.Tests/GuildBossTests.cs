@@ -141,6 +141,8 @@ namespace Game.Tests
 			game.RunUntil(() => Text("BossList[1]:boss_levelValue") == "31");
 			Assert.Equal(2, game.server.requests.FindAll(r => r == "getBossList").Count);
 			Assert.Matches("^00:(10:00|09:5)", Text("BossList[1]:boss_time"));
+			Player.Click("boss_battle[1]");
+			game.RunUntil(() => Player.Find("versus") != null);
 		}
 
 		[Fact]

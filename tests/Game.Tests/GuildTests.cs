@@ -187,6 +187,13 @@ namespace Game.Tests
 			Click(game, "member[1]");
 			Click(game, "action5_Btn");
 			Assert.Equal("10002", (string)game.Sent("getVSInfo")["playerGuild"]);
+			var battle = new System.Collections.Generic.List<string>();
+			Facade.Instance.stateManager.RegisterState(new LogState(GameStateBattle.StateName, battle));
+			game.RunUntil(() => Player.Find("versus") != null);
+			Assert.Equal("Battle_ruins", GameStateVersus.battleSceneName);
+			Click(game, "battle");
+			game.RunUntil(() => battle.Count > 0);
+			Assert.Contains("\"player\": \"10002\"", battle[0]);
 		}
 
 		[Theory]
@@ -268,6 +275,9 @@ namespace Game.Tests
 			Click(game, "OptionsBtn");
 			Assert.Equal("Leave", Text("GuildOptionBtnLabel"));
 			Click(game, "op_DisbandBtn");
+			Click(game, "ButtonCancel");
+			Assert.DoesNotContain("leave", game.server.requests);
+			Click(game, "op_DisbandBtn");
 			Assert.Equal("Leave the guild?", Text("ConfirmDialoge_Desc"));
 			Click(game, "ButtonOK");
 			Assert.Contains("leave", game.server.requests);
@@ -287,6 +297,17 @@ namespace Game.Tests
 			Click(game, "MainBtn");
 			Assert.Equal(dialog == null, game.server.requests.Contains("saveOption"));
 			if (dialog != null) Assert.Equal(dialog, Text("ConfirmDialoge_Desc"));
+		}
+
+		[Theory]
+		[InlineData("GuildCreate")]
+		[InlineData("GuildEditCrest")]
+		public void EnteredWithoutGuildDataItStepsBack(string state)
+		{
+			using var game = new GameHarness().Home();
+			FC.State.GameState.PushState(state);
+			Assert.Equal("chrome", Top());
+			Assert.NotNull(Player.Find("menu/guild"));
 		}
 
 		[Fact]

@@ -31,6 +31,7 @@ public class BossItemLink : UIDataLink
             string tmpStr = boss.Value<string>("bossId");
             mBossName.text = StringUtil.GetString("boss.name." + tmpStr, string.Empty);
             mBattleId = boss.Value<int>("battleId");
+            mCanBattle = true;
             string downCount = boss.Value<string>("downCount");
             int dieTime = boss.Value<int>("dieTime");
             if ( downCount == "-1")

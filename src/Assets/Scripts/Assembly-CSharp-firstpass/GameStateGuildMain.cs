@@ -180,6 +180,7 @@ internal class GameStateGuildMain : GameState
         {
             Debug.LogWarning("The guildData is null! Cann't enter GuildGate!");
             PopState();
+            return;
         }
 
         registerDataStore();
@@ -209,7 +210,8 @@ internal class GameStateGuildMain : GameState
 
     protected override void OnLeave()
     {       
-        leaderItemList.list.Clear();
+        if (leaderItemList != null)
+            leaderItemList.list.Clear();
 
         DisableState("menu");
         DisableState("Background");
@@ -1416,7 +1418,7 @@ internal class GameStateGuildMain : GameState
             }
         };
 
-        ConfirmDialogeData confirmData = new ConfirmDialogeData(notice, title, ConfirmDialogeData.ButtonFlag.OK, callback);
+        ConfirmDialogeData confirmData = new ConfirmDialogeData(notice, title, ConfirmDialogeData.ButtonFlag.Both, callback);
         GameState.PushState("confirmDialoge", confirmData);
     }
 

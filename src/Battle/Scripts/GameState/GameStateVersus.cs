@@ -84,7 +84,11 @@ public class GameStateVersus : GameState
 		Request req = GetRequest("getVSInfo");
 		req.AddData("playerGuild", opponentPlayerID);
 		SendRequest(req);
+		opponentPlayerID_ = opponentPlayerID;
+		bigArenaID_ = null;
+		childArenaID_ = null;
 		isArena = false;
+		battleSceneName = "Battle_ruins";
     }
 
     public static void BattleFTE()

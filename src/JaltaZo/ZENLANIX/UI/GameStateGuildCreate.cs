@@ -39,6 +39,7 @@ class GameStateGuildCreate : GameState
 		{
 			FC.Debug.LogWarning("The guildData is null! Cann't enter GuildCreate!");
 			PopState();
+			return;
 		}
 
 		UIScreen screen = CreateScreen (StateName);

@@ -76,6 +76,7 @@ class GameStateGuildEditCrest : FC.State.GameState
         {
             FC.Debug.LogWarning("The guildData is null! Cann't enter GuildEditCrest!");
             PopState();
+            return;
         }
 
         RegisterDataStores();
@@ -124,7 +125,8 @@ class GameStateGuildEditCrest : FC.State.GameState
     /// </summary>
     protected override void OnLeave()
     {
-        ClearAllList();
+        if (shapeList != null)
+            ClearAllList();
 
         base.PopScreen();
 
