@@ -162,6 +162,7 @@ namespace Game.Tests
 			CBasePack back = mgr.Decode(mgr.Encode(peer), 0, 17);
 			Assert.Equal("...---...", back.data);
 			Assert.Null(back.recvContent);
+			Assert.Null(mgr.Decode(mgr.Encode(new CBasePack("{oops") { type = CPacketType.CHAT_RECEIVE_MESSAGE }), 0, 13).recvContent);
 		}
 
 		[Theory]

@@ -173,7 +173,7 @@ namespace Game.Tests
 			Offer(login["ds"]["globalinfo"] as JObject);
 			using var game = Home("login", login.ToString());
 			game.RunUntil(() => Top() == "BeginnerOffer");
-			int today = DateTime.Now.DayOfYear;
+			int today = DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear;
 			Assert.Equal(today + "|1", PlayerPrefs.GetString("beginner_offer_info", ""));
 			Facade.Instance.stateManager.PopState();
 			PlayerPrefs.SetString("beginner_offer_info", (today + dayShift) + "|" + count);

@@ -275,7 +275,7 @@ namespace Game.Tests
 			Click(game, "OptionsBtn");
 			Assert.Equal("Leave", Text("GuildOptionBtnLabel"));
 			Click(game, "op_DisbandBtn");
-			Click(game, "ButtonCancel");
+			Player.Click("ButtonCancel");
 			Assert.DoesNotContain("leave", game.server.requests);
 			Click(game, "op_DisbandBtn");
 			Assert.Equal("Leave the guild?", Text("ConfirmDialoge_Desc"));

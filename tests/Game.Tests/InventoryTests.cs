@@ -68,6 +68,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void UsedSlotsCountEachFullStackAndTheRest()
+		{
+			using var game = new GameHarness();
+			game.Boot();
+			GameState.GetDataStore("inventory").SetValue("assets", Newtonsoft.Json.Linq.JArray.Parse("[{\"subType\":2,\"count\":25},{\"subType\":3,\"count\":2}]"));
+			Assert.Equal(4, ItemUtil.GetUsedSlotCount());
+		}
+
+		[Fact]
 		public void UsingAPotionSendsTheRequestAndAFullBarGivesTheDialog()
 		{
 			using var game = new GameHarness();

@@ -97,6 +97,8 @@ namespace Game.Tests
 			leaders.SetValue("", new GameStateChromeLeaders { leaders = new List<DeckItemVO> { new DeckItemVO { gid = 1 }, new DeckItemVO { gid = 2 } } });
 			Assert.Equal(2, leaders.GetValue("leaders[1].gid"));
 			Assert.Null(leaders.GetValue("leaders[5].gid"));
+			leaders.SetValue("leaders[1]", new DeckItemVO { gid = 3 });
+			Assert.Equal(3, leaders.GetValue("leaders[1].gid"));
 		}
 
 		[Fact]

@@ -175,10 +175,14 @@ namespace Game.Tests
 			using var game = NewPlayer("fte_t", "FTESetRace", RaceReply(140),
 				"doGacha", "{\"events\":[{\"id\":\"fteStepFinish\",\"data\":{\"fteId\":1,\"fteStep\":150}},{\"id\":\"doGacha\",\"data\":{\"assets\":[]}}]}");
 			ChooseRace(game, "Human");
-			Click("summon");
+			Player.Click("summon");
+			UINode item = Facade.Instance.screensManager.GetUINode("SummonItemGrid[0]");
+			item.layer = 3;
+			Engine.Step(Player.FrameTime);
 			Assert.Equal("SummonItemGrid[0]:Do_Summon", Player.Find("ID_ClickArea").GetComponent<UINodeLockTarget>().targetID);
 			Click("ID_ClickArea");
 			game.RunUntil(() => Facade.Instance.apiEndPoint.pending == 0);
+			Assert.Equal(3, item.layer);
 			Assert.Equal("{\"fteId\":\"1\",\"fteStep\":\"150\",\"fteStepCommit\":\"True\"}", Sent(game, "doGacha")["params"].ToString(Formatting.None));
 			Assert.Equal(160, Fte.GetNextStep(1).id);
 		}

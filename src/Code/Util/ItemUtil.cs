@@ -111,10 +111,10 @@ public static class ItemUtil {
 			
 			// stackCount may be 0, so not be divisor(IMPORTANT)
 			if (invCount > stackCount && stackCount != 0) {
-				int overStackCount = invCount % stackCount;
+				int overStackCount = invCount / stackCount;
 				result += overStackCount;
 				
-				int remainStackCount = invCount / stackCount;
+				int remainStackCount = invCount % stackCount;
 				if (remainStackCount > 0) {
 					result += 1;
 				}

@@ -165,6 +165,12 @@ namespace FC.DS
 			{
 				value = (T)Convert(v, typeof(T));
 			}
+			else if (keys[keys.Count - 1] is int i)
+			{
+				IList list = (IList)Walk(value, keys, keys.Count - 1);
+				System.Type type = list.GetType();
+				list[i] = Convert(v, type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0]);
+			}
 			else
 			{
 				object parent = Walk(value, keys, keys.Count - 1);

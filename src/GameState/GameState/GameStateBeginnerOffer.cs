@@ -159,7 +159,7 @@ class GameStateBeginnerOffer : GameState
     {
 		get
 		{
-            string yearDay = DateTime.Now.DayOfYear.ToString();
+            string yearDay = (DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear).ToString();
 			
             string defaultStr = yearDay + "|0";
             string infoStr = UnityEngine.PlayerPrefs.GetString(BEGINNER_OFFER_INFO, defaultStr);
@@ -177,7 +177,7 @@ class GameStateBeginnerOffer : GameState
 		
 		set
 		{
-            string yearDay = DateTime.Now.DayOfYear.ToString();
+            string yearDay = (DateTime.Now.Year * 1000 + DateTime.Now.DayOfYear).ToString();
 			
             string infoStr = yearDay + "|" + value.ToString();
 			

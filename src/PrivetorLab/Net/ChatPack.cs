@@ -114,7 +114,14 @@ namespace PrivetorLab.Net
 			pack.type = type;
 			if (pack.data.StartsWith("{"))
 			{
-				pack.recvContent = JsonConvert.DeserializeObject<CBaseContent>(pack.data);
+				try
+				{
+					pack.recvContent = JsonConvert.DeserializeObject<CBaseContent>(pack.data);
+				}
+				catch (JsonException)
+				{
+					// not a content: the frame stays raw text in data
+				}
 			}
 			return pack;
 		}

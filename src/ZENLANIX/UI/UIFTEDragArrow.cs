@@ -26,6 +26,7 @@ public class UIFTEDragArrow : MonoBehaviour
 		set
 		{
 			fromID_ = value;
+			fromNode_ = null;
 			FindFrom();
 		}
 	}
@@ -42,6 +43,7 @@ public class UIFTEDragArrow : MonoBehaviour
 		set
 		{
 			targetID_ = value;
+			targetNode_ = null;
 			FindTarget();
 		}
 	}
@@ -106,7 +108,7 @@ public class UIFTEDragArrow : MonoBehaviour
 		selfsize.x = delta.magnitude;
 		selfNode_.size = selfsize;
 
-		selfNode_.rotation = Vector2.Angle (Vector2.right, delta);
+		selfNode_.rotation = Mathf.Atan2 (delta.y, delta.x) * Mathf.Rad2Deg;
 		if (delta.x < 0)
 		{
 			hand_.rotation = 180;

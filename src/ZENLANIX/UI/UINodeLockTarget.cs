@@ -65,6 +65,7 @@ public class UINodeLockTarget : MonoBehaviour
 		set
 		{
 			targetID_ = value;
+			targetNode_ = null;
 			FindTarget();
 		}
 	}
@@ -134,7 +135,6 @@ public class UINodeLockTarget : MonoBehaviour
 		if (hightlightNode == null)
 		{
 			hightlightNode = targetNode_;
-			originLayer = hightlightNode.layer;
 
 			if (hightlightNode != null)
 			{
@@ -142,6 +142,7 @@ public class UINodeLockTarget : MonoBehaviour
 				{
 					hightlightNode = hightlightNode.parent;
 				}
+				originLayer = hightlightNode.layer;
 			}
 		}
 		

@@ -538,7 +538,7 @@ public class GameInventoryState : GameState
                 jsondata += temp;
             }
             //从服务器返回的所有道具有变化时更新当前选择index-->道具种类有变化时show效果怪异
-            if (mCurrentSelectIndex > mCurrentItemNumber)
+            if (mCurrentSelectIndex >= mCurrentItemNumber)
             {
                 mCurrentSelectIndex = 0;
             }

@@ -266,7 +266,7 @@ public partial class GameStateMiniGame : GameState
         ResetAniNode();
 
         UITweenPosition tweenPos = UITweenPosition.Begin(m_aniTokenNode.gameObject, 0.3f,
-            new Vector4(m_miniGameToken.position.x, m_miniGameToken.position.y, m_miniGameToken.unifiedPosition.x, m_miniGameToken.position.y));
+            new Vector4(m_miniGameToken.position.x, m_miniGameToken.position.y, m_miniGameToken.unifiedPosition.x, m_miniGameToken.unifiedPosition.y));
         float scale = m_miniGameToken.size.x / m_aniTokenNode.size.x;
         UITweenScale tweenScale = UITweenScale.Begin(m_aniTokenNode.gameObject, 0.3f, new Vector2(scale, scale));
         tweenScale.finishedFunction = () =>

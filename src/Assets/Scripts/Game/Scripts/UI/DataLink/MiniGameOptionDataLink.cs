@@ -16,7 +16,7 @@ public class MiniGameOptionDataLink : UIDataListLink
         InvokeRepeating("RandPlayBoxAni", 1.0f, 3.0f);
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         CancelInvoke("RandPlayBoxAni");
     }
