@@ -302,6 +302,7 @@ namespace Game.Tests
 		[Theory]
 		[InlineData("GuildCreate")]
 		[InlineData("GuildEditCrest")]
+		[InlineData("GuildJoin")]
 		public void EnteredWithoutGuildDataItStepsBack(string state)
 		{
 			using var game = new GameHarness().Home();

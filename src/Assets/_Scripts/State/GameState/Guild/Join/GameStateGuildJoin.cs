@@ -64,6 +64,7 @@ internal class GameStateGuildJoin : FC.State.GameState
         {
             FC.Debug.LogWarning("The guildLookupData is null! Cann't enter GuildJoin!");
             PopState();
+            return;
         }
 
         UIScreen screen =  CreateScreen(StateName);
@@ -123,7 +124,8 @@ internal class GameStateGuildJoin : FC.State.GameState
 	protected override void OnLeave()
 	{
 		PopScreen();
-        itemDataList.list.Clear();
+        if (itemDataList != null)
+            itemDataList.list.Clear();
         unregisterDataStore();
 	}
 	
