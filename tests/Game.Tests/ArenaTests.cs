@@ -51,7 +51,7 @@ namespace Game.Tests
 			return game;
 		}
 
-		static List<string> Record(string state)
+		internal static List<string> Record(string state)
 		{
 			var log = new List<string>();
 			Facade.Instance.stateManager.RegisterState(new LogState(state, log));

@@ -187,8 +187,7 @@ namespace Game.Tests
 			Click(game, "member[1]");
 			Click(game, "action5_Btn");
 			Assert.Equal("10002", (string)game.Sent("getVSInfo")["playerGuild"]);
-			var battle = new System.Collections.Generic.List<string>();
-			Facade.Instance.stateManager.RegisterState(new LogState(GameStateBattle.StateName, battle));
+			var battle = ArenaTests.Record(GameStateBattle.StateName);
 			game.RunUntil(() => Player.Find("versus") != null);
 			Assert.Equal("Battle_ruins", GameStateVersus.battleSceneName);
 			Click(game, "battle");
