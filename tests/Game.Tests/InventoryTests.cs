@@ -10,7 +10,7 @@ using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
-	// The bag (issue 9): items tab, use, chests, gift box, back.
+	// The bag: items tab, use, chests, gift box, back.
 	public class InventoryTests
 	{
 		static void OpenBag(GameHarness game)

@@ -22,7 +22,7 @@ namespace Game.Tests
 		protected override void OnEnter(object data) { entered = data; }
 	}
 
-	// The mail screen (issue 15): tabs, lists, selection, delete, the sent store, updateSeed and the home badge.
+	// The mail screen: tabs, lists, selection, delete, the sent store, updateSeed and the home badge.
 	public class MailTests
 	{
 

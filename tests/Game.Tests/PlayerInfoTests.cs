@@ -9,7 +9,7 @@ using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
-	// Issue 7: own and other player's profile, rename, the item prompt and help.
+	// Own and other player's profile, rename, the item prompt and help.
 	public class PlayerInfoTests
 	{
 
