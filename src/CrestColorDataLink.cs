@@ -16,9 +16,9 @@ public class CrestColorDataLink : UIDataLink
 
 		UINode selfNode = GetComponent<UINode>();
 		UISpriteSliced spriteColor = selfNode.GetUINode("color") as UISpriteSliced;
-		curColor.r = (float)colorData.CrestColorR / 255f;
-		curColor.g = (float)colorData.CrestColorG / 255f;
-		curColor.b = (float)colorData.CrestColorB / 255f;
+		curColor.r = colorData.CrestColorR / 255f;
+		curColor.g = colorData.CrestColorG / 255f;
+		curColor.b = colorData.CrestColorB / 255f;
 		spriteColor.color = curColor;
 
 		UIEventListener.Get(selfNode.gameObject).onClick = OnClickSelf;

@@ -19,9 +19,9 @@ public class CrestStyleDataLink : UIDataLink
 		UINode selfNode = GetComponent<UINode>();
 		UIEventListener.Get(selfNode.gameObject).onClick = OnClickSelf;
 		
-		UIReference emblemItem = selfNode.GetUINode("styleItem") as UIReference;
-		UISpriteAtlas emblemAtlas = emblemItem.refObject.GetUINode("styleAtlas") as UISpriteAtlas;
-		emblemAtlas.spriteName = styleData.CrestStyleID.ToString();
+		UIReference styleItem = selfNode.GetUINode("styleItem") as UIReference;
+		UISpriteAtlas styleAtlas = styleItem.refObject.GetUINode("styleAtlas") as UISpriteAtlas;
+		styleAtlas.spriteName = styleData.CrestStyleID.ToString();
 	}
 	
 	void OnClickSelf(GameObject obj)

@@ -116,13 +116,13 @@ public class GameStateGuildSummonBattleDetail : GameState {
             detail.dropList[i] = new GameStateGuildSummonBoss.Item();
             if (i%2 == 0)
             {
-                detail.dropList[i].type = 1;
+                detail.dropList[i].type = PropertyUtil.TypeItem;
                 detail.dropList[i].subType = i + 1;
                 detail.dropList[i].count = i + 1;
             }
             else
             {
-                detail.dropList[i].type = 2;
+                detail.dropList[i].type = PropertyUtil.TypeCard;
                 detail.dropList[i].subType = 23005;
 				detail.dropList[i].extra = GDSUtil.GetCard("23005");
             }

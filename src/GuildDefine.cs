@@ -122,7 +122,6 @@ public class GuildEventItemDataLink : UIDataLink
         if (eventData == null) return;
         eventData = new GuildEvent { type = eventData.type, actor = eventData.actor == null ? null : (string[])eventData.actor.Clone(), create = eventData.create };
 
-        string txt = string.Empty;
         string key = string.Empty;
 
         switch(eventData.type)
@@ -157,7 +156,7 @@ public class GuildEventItemDataLink : UIDataLink
             if (eventData.actor[1] != null && eventData.actor[1].Length > 0)
             {
                 eType = ForwardType.Card;
-                keyData = (string)eventData.actor[1];
+                keyData = eventData.actor[1];
             }
             key = "guild.feeds.summon";
             eventData.actor[1] = StringUtil.GetString("card.name." + eventData.actor[1]);
@@ -171,7 +170,7 @@ public class GuildEventItemDataLink : UIDataLink
         case 10:
             key = "guild.feeds.find";
             eType = ForwardType.Card;
-            keyData = (string)eventData.actor[1];
+            keyData = eventData.actor[1];
             eventData.actor[1] = StringUtil.GetString("card.name." + eventData.actor[1]);
             break;
         case 13:
@@ -183,7 +182,7 @@ public class GuildEventItemDataLink : UIDataLink
             if (eventData.actor[2] != null && eventData.actor[2].Length > 0)
             {
                 eType = ForwardType.Card;
-                keyData = (string)eventData.actor[2];
+                keyData = eventData.actor[2];
             }
             eventData.actor[1] = StringUtil.GetString("boss.name." + eventData.actor[1]);
             break;   
@@ -223,8 +222,7 @@ public class GuildEventItemDataLink : UIDataLink
         }
         else
         {
-			string tmpTime = PrivetorLab.Core.KTime.FromUnixTime(create).ToLocalTime().ToShortTimeString();
-			day_ago = tmpTime;
+			day_ago = PrivetorLab.Core.KTime.FromUnixTime(create).ToLocalTime().ToShortTimeString();
         }
 
 		return day_ago;
@@ -232,9 +230,7 @@ public class GuildEventItemDataLink : UIDataLink
 
     public static System.DateTime fromUnixTime_UTC(int d)
     {
-        System.DateTime ret = System.DateTime.MinValue;
-        ret = new System.DateTime(1970,1,1).AddSeconds((double)d);
-        return ret;
+        return new System.DateTime(1970,1,1).AddSeconds(d);
     }
 
 	public static string GetTitleByType(string type)
@@ -443,8 +439,8 @@ public class GuildLeaderBoardItemDataLink : UIDataLink
         if(guildItemData.showMore == true){
             showmorePadNode.gameObject.SetActive(true);
             normalPadNode.gameObject.SetActive(false);
-            UIEventListener normalListener = UIEventListener.Get(showmorePadNode.gameObject);
-            normalListener.onClick = OnClickShowMoreNode;
+            UIEventListener showMoreListener = UIEventListener.Get(showmorePadNode.gameObject);
+            showMoreListener.onClick = OnClickShowMoreNode;
         }else{
             showmorePadNode.gameObject.SetActive(false);
             normalPadNode.gameObject.SetActive(true);
@@ -537,24 +533,24 @@ public class GuildMemberItemDataLink : UIDataLink
         switch(memberData.member.memberType)
         {
             case 1:
-                string type1 = (memberData.leaderAlias!= null && memberData.leaderAlias.Length > 0) ? memberData.leaderAlias : StringUtil.GetString("guild.title.leader");
-                label.SetData(type1);
+                string leaderTitle = (memberData.leaderAlias!= null && memberData.leaderAlias.Length > 0) ? memberData.leaderAlias : StringUtil.GetString("guild.title.leader");
+                label.SetData(leaderTitle);
                 break;
             case 2:
-                string type2 = (memberData.officerAlias != null && memberData.officerAlias.Length > 0) ? memberData.officerAlias : StringUtil.GetString("guild.title.officer");
-                label.SetData(type2);
+                string officerTitle = (memberData.officerAlias != null && memberData.officerAlias.Length > 0) ? memberData.officerAlias : StringUtil.GetString("guild.title.officer");
+                label.SetData(officerTitle);
                 break;
             case 3:
-                string type3 = (memberData.eliteAlias != null && memberData.eliteAlias.Length > 0) ? memberData.eliteAlias : StringUtil.GetString("guild.title.elite");
-                label.SetData(type3);
+                string eliteTitle = (memberData.eliteAlias != null && memberData.eliteAlias.Length > 0) ? memberData.eliteAlias : StringUtil.GetString("guild.title.elite");
+                label.SetData(eliteTitle);
                 break;
             case 4:
-                string type4 = (memberData.memberAlias != null && memberData.memberAlias.Length > 0) ? memberData.memberAlias : StringUtil.GetString("guild.title.member");
-                label.SetData(type4);
+                string memberTitle = (memberData.memberAlias != null && memberData.memberAlias.Length > 0) ? memberData.memberAlias : StringUtil.GetString("guild.title.member");
+                label.SetData(memberTitle);
                 break;
             default:
-                string type5 = (memberData.memberAlias != null && memberData.memberAlias.Length > 0) ? memberData.memberAlias : StringUtil.GetString("guild.title.member");
-                label.SetData(type5);
+                string defaultTitle = (memberData.memberAlias != null && memberData.memberAlias.Length > 0) ? memberData.memberAlias : StringUtil.GetString("guild.title.member");
+                label.SetData(defaultTitle);
                 break;
 
         }

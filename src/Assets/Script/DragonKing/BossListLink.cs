@@ -28,8 +28,8 @@ public class BossItemLink : UIDataLink
         JToken boss = data as JToken;
         if( boss != null )
         {
-            string tmpStr = boss.Value<string>("bossId");
-            mBossName.text = StringUtil.GetString("boss.name." + tmpStr, string.Empty);
+            string bossId = boss.Value<string>("bossId");
+            mBossName.text = StringUtil.GetString("boss.name." + bossId, string.Empty);
             mBattleId = boss.Value<int>("battleId");
             mCanBattle = true;
             string downCount = boss.Value<string>("downCount");
@@ -57,10 +57,10 @@ public class BossItemLink : UIDataLink
 
     public static BossItemLink Link(UINode go, string dsID, string path)
     {
-        BossItemLink dataLink = ((Component)go).GetComponent<BossItemLink>();
+        BossItemLink dataLink = go.GetComponent<BossItemLink>();
         if(dataLink == null)
         {
-            dataLink = ((Component)go).gameObject.AddComponent<BossItemLink>();
+            dataLink = go.gameObject.AddComponent<BossItemLink>();
         }
 
         UINode battleBtn = go.GetUINode("boss_battle");
@@ -71,8 +71,7 @@ public class BossItemLink : UIDataLink
 
         dataLink.mLevel = go.GetUINode("boss_levelValue") as UILabel;
         dataLink.mBattles = go.GetUINode("boss_battle_val") as UILabel;
-        UINode tmpNode = go.GetUINode("boss_list_avtar");
-        UIDataLinkPicture.Link(tmpNode, dsID, path );
+        UIDataLinkPicture.Link(go.GetUINode("boss_list_avtar"), dsID, path );
         
         dataLink.mBossName = go.GetUINode("boss_bossname") as UILabel;
         dataLink.mBossTime = go.GetUINode("boss_time") as UITimer;
@@ -126,10 +125,10 @@ public class BossListLink : UIGeneralListLink
 
     public static BossListLink Link(UINode go, string dsID, string path)
     {
-        BossListLink dataLink = ((Component)go).GetComponent<BossListLink>();
+        BossListLink dataLink = go.GetComponent<BossListLink>();
         if (dataLink == null)
         {
-            dataLink = ((Component)go).gameObject.AddComponent<BossListLink>();
+            dataLink = go.gameObject.AddComponent<BossListLink>();
         }
         dataLink.dataStoreID = dsID;
         dataLink.dataPath= path;

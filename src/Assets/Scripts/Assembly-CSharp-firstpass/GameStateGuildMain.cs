@@ -469,8 +469,8 @@ internal class GameStateGuildMain : GameState
         levelValue = root.GetUINode("GuildLevelValue") as UILabel;
         mightStateValue = root.GetUINode("MightStateValue") as UILabel;
 
-        UIReference refMC = root.GetUINode("mp_crestPreview") as UIReference;
-        mp_crestPreview = refMC.refObject;
+        UIReference crestPreviewRef = root.GetUINode("mp_crestPreview") as UIReference;
+        mp_crestPreview = crestPreviewRef.refObject;
 
         mem_leaderValue = root.GetUINode("Mem_LeaderValue") as UILabel;  
         mem_membersValue = root.GetUINode("Mem_MemberValue") as UILabel;
@@ -805,8 +805,7 @@ internal class GameStateGuildMain : GameState
             }
         }
 
-        DataStore tmpStore = GameState.GetDataStore(DataStore_GuildEvents);
-        tmpStore.SetValue("list", events.list);
+        GameState.GetDataStore(DataStore_GuildEvents).SetValue("list", events.list);
 
         UICustomListLink link = UICustomListLink.Link<GuildEventItemDataLink>(eventList, DataStore_GuildEvents, "list");
 
@@ -859,8 +858,7 @@ internal class GameStateGuildMain : GameState
             data.list.Add(memberItemData);
         }
 
-        DataStore tmpStore = GameState.GetDataStore(DataStore_GuildMembers);
-        tmpStore.SetValue("list", data.list);
+        GameState.GetDataStore(DataStore_GuildMembers).SetValue("list", data.list);
 
         UICustomListLink link = UICustomListLink.Link<GuildMemberItemDataLink>(memberList, DataStore_GuildMembers, "list");
 
@@ -897,7 +895,7 @@ internal class GameStateGuildMain : GameState
 
         int curDataCount = leaderItemList.list.Count;
 
-        if (curDataCount >= GameStateGuildMain.LOOKUP_COUNT && curDataCount < GameStateGuildMain.SEEMORE_COUNT * 16)
+        if (curDataCount >= GameStateGuildMain.LOOKUP_COUNT && curDataCount < GameStateGuildMain.SEEMORE_COUNT * GameStateGuildMain.LOOKUP_COUNT)
         {
             GuildItemData tmpItemData = new GuildItemData();
             tmpItemData.showMore = true;
@@ -905,8 +903,7 @@ internal class GameStateGuildMain : GameState
             leaderItemList.list.Add(tmpItemData);
         }
 
-        DataStore tmpStore = FC.State.GameState.GetDataStore(DataStore_GuildLeaderBoard);
-        tmpStore.SetValue("list", leaderItemList.list);
+        FC.State.GameState.GetDataStore(DataStore_GuildLeaderBoard).SetValue("list", leaderItemList.list);
 
         UICustomListLink link = UICustomListLink.Link<GuildLeaderBoardItemDataLink>(LeaderBoardList, DataStore_GuildLeaderBoard, "list");
         link.actions.On<GuildItem>(GuildLeaderBoardItemDataLink.Event_ClickShowMore, item => onOpenLeaderBoardPage(leaderBoardData.nextPage));
@@ -921,29 +918,28 @@ internal class GameStateGuildMain : GameState
 
         setJoinTypeContent(optionData.guildInfo.joinType);
 
-        string tmpName = optionData.guildInfo.leaderAlias.Length > 0 ? optionData.guildInfo.leaderAlias : StringUtil.GetString("guild.title.leader");
-        op_leaderValue.SetData(tmpName);
+        string title = optionData.guildInfo.leaderAlias.Length > 0 ? optionData.guildInfo.leaderAlias : StringUtil.GetString("guild.title.leader");
+        op_leaderValue.SetData(title);
 
-        tmpName = optionData.guildInfo.officerAlias.Length > 0 ? optionData.guildInfo.officerAlias : StringUtil.GetString("guild.title.officer");
-        op_officerValue.SetData(tmpName);
+        title = optionData.guildInfo.officerAlias.Length > 0 ? optionData.guildInfo.officerAlias : StringUtil.GetString("guild.title.officer");
+        op_officerValue.SetData(title);
 
         if (optionData.guildInfo.eliteAlias == null)
         {
             optionData.guildInfo.eliteAlias = string.Empty;
         }
-        tmpName = optionData.guildInfo.eliteAlias.Length > 0 ? optionData.guildInfo.eliteAlias : StringUtil.GetString("guild.title.elite");
-        op_eliteValue.SetData(tmpName);
+        title = optionData.guildInfo.eliteAlias.Length > 0 ? optionData.guildInfo.eliteAlias : StringUtil.GetString("guild.title.elite");
+        op_eliteValue.SetData(title);
 
-        tmpName = optionData.guildInfo.memberAlias.Length > 0 ? optionData.guildInfo.memberAlias : StringUtil.GetString("guild.title.member");
-        op_memberValue.SetData(tmpName);
+        title = optionData.guildInfo.memberAlias.Length > 0 ? optionData.guildInfo.memberAlias : StringUtil.GetString("guild.title.member");
+        op_memberValue.SetData(title);
 
         op_descValue.SetData(optionData.guildInfo.desc);
         op_descCache = optionData.guildInfo.desc;      
 
         if (optionData.guildInfo.memberType == 1)
         {
-            Color tmpColor = new Color(0.996f, 0.945f, 0.831f, 1f);
-            op_descValue.color = tmpColor;
+            op_descValue.color = new Color(0.996f, 0.945f, 0.831f, 1f);
 
             op_descValue.click = true;
             op_leader_bg.click = true;

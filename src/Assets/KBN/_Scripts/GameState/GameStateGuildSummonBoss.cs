@@ -154,7 +154,7 @@ public class GameStateGuildSummonBoss : GameState
 
 		// boss掉落列表
 		UIScrollList dropScrollList = screen.GetUINode<UIScrollList>("DropScrollList");
-		CommonItemListDataLink giftInfoLink = (CommonItemListDataLink)CommonItemListDataLink.Link(dropScrollList, DataStore_BossDrop, string.Empty, false);
+		CommonItemListDataLink giftInfoLink = CommonItemListDataLink.Link(dropScrollList, DataStore_BossDrop, string.Empty, false);
 
 		// 按钮容器
 		battleButton = screen.GetUINode<UIButtonSliced>("BattleButton");
@@ -213,8 +213,8 @@ public class GameStateGuildSummonBoss : GameState
 			}
 
 			// 设置战斗按钮及战斗tip
-			int type = data.Value<int>("memberType");
-			if (type == 1 || type == 2) {
+			int memberType = data.Value<int>("memberType");
+			if (memberType == 1 || memberType == 2) {
 				battleTipLabel.SetData(StringUtil.GetString("guild.boss.raid"));
 				battleButton.transform.parent.gameObject.SetActive(true);
 			}
@@ -225,7 +225,7 @@ public class GameStateGuildSummonBoss : GameState
 			// 设置召唤boss花费
 			JArray cost = data["cost"] as JArray;
 			costCountLabel.SetData(cost[0].Value<int>("count"));
-			if (cost[0].Value<int>("type") == 1) {
+			if (cost[0].Value<int>("type") == PropertyUtil.TypeItem) {
 				costSprite.refObject.SetData(cost[0].Value<int>("subType"));
 			}
 		}
@@ -286,11 +286,11 @@ public class GameStateGuildSummonBoss : GameState
 				list.bosses[i].drop[j] = new Item();
 				list.bosses[i].drop[j].count = i + 1;
 				if (j % 2 != 0) {
-					list.bosses[i].drop[j].type = 1;
+					list.bosses[i].drop[j].type = PropertyUtil.TypeItem;
 					list.bosses[i].drop[j].subType = j;
 				}
 				else {
-					list.bosses[i].drop[j].type = 2;
+					list.bosses[i].drop[j].type = PropertyUtil.TypeCard;
 					list.bosses[i].drop[j].subType = 23005;
 					list.bosses[i].drop[j].extra = GDSUtil.GetCard("23005");
 				}
@@ -299,7 +299,7 @@ public class GameStateGuildSummonBoss : GameState
 			list.bosses[i].cost = new Item[1];
 			list.bosses[i].cost[0] = new Item();
 			list.bosses[i].cost[0].count = i+1;
-			list.bosses[i].cost[0].type = 1;
+			list.bosses[i].cost[0].type = PropertyUtil.TypeItem;
 			list.bosses[i].cost[0].subType = i+1;
 
 		}

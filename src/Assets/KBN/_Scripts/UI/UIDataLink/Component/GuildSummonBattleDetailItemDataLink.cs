@@ -23,7 +23,7 @@ public class GuildSummonBattleDetailItemDataLink : UIDataLink
 		UILabel damageLabel	= node.GetUINode("Damage") as UILabel;
 		UILabel attackLabel = node.GetUINode("AttackNum") as UILabel;
 		UILabel nameLabel	= node.GetUINode("Name") as UILabel;
-		UIReference refLabel = node.GetUINode("CardIcon") as UIReference;
+		UIReference cardIconRef = node.GetUINode("CardIcon") as UIReference;
 
 		if (data != null) {
 			if (indexLabel != null)
@@ -42,23 +42,23 @@ public class GuildSummonBattleDetailItemDataLink : UIDataLink
 			if (nameLabel != null)
 				nameLabel.SetData(data.Value<string>("name"));
 
-			UIDataLinkPicture.Link(refLabel.refObject, dataStoreID, dataPath);
+			UIDataLinkPicture.Link(cardIconRef.refObject, dataStoreID, dataPath);
 		}
 
 	}
 
 	static public GuildSummonBattleDetailItemDataLink Link(UINode go, string dsID, string path)
 	{
-		GuildSummonBattleDetailItemDataLink i = go.GetComponent<GuildSummonBattleDetailItemDataLink>();
-		if (i == null) {
-			i = go.gameObject.AddComponent<GuildSummonBattleDetailItemDataLink>();
+		GuildSummonBattleDetailItemDataLink dataLink = go.GetComponent<GuildSummonBattleDetailItemDataLink>();
+		if (dataLink == null) {
+			dataLink = go.gameObject.AddComponent<GuildSummonBattleDetailItemDataLink>();
 		}
 		
-		i.dataStoreID = dsID;
-		i.dataPath = path;
-		i.actions.Clear();
-		i.Sync();
+		dataLink.dataStoreID = dsID;
+		dataLink.dataPath = path;
+		dataLink.actions.Clear();
+		dataLink.Sync();
 
-		return i;
+		return dataLink;
 	}
 }

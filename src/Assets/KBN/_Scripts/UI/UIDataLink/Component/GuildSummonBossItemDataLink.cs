@@ -96,7 +96,7 @@ public class GuildSummonBossItemDataLink : UIDataLink
 					break;
 				}
 
-				realLeftTime = (float)leftTime;
+				realLeftTime = leftTime;
 			}
 		}
 

@@ -235,7 +235,7 @@ internal class GameStateGuildJoin : FC.State.GameState
     public void showMoreGuildItem()
     {
         FC.Net.Request request = GetRequest( "lookupGuild" );
-        if ((object)request != null)
+        if (request != null)
         {
             request.AddData("prefix", lastPrefixStr);
             request.AddData("page", guildLookupData.nextPage.ToString());
@@ -320,7 +320,7 @@ internal class GameStateGuildJoin : FC.State.GameState
         itemDataList.list.Clear();
 
         FC.Net.Request request = GetRequest("lookupGuild");
-        if ( (object)request != null)
+        if ( request != null)
         {
             request.AddData("prefix", lastPrefixStr);
             request.AddData("page", "0");

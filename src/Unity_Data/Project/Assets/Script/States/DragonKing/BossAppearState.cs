@@ -21,21 +21,21 @@ public class BossAppearState : GameState
 
     protected override void OnEnter(object data = null)
     {
-        UIScreen sr = CreateScreen(id);
+        UIScreen screen = CreateScreen(id);
 
-        UINode btn = sr.GetUINode("closeButton");
+        UINode btn = screen.GetUINode("closeButton");
         UIEventListener.Get(btn.gameObject).onClick = OnCloseClick;
 
-        btn = sr.GetUINode("battleButton");
+        btn = screen.GetUINode("battleButton");
         UIEventListener.Get(btn.gameObject).onClick = OnBattleClick;
 
-        btn = sr.GetUINode("guildButon");
+        btn = screen.GetUINode("guildButon");
         UIEventListener.Get(btn.gameObject).onClick = OnGuildClick;
 
-        mRewardRoot = sr.GetUINode("rewardRoot") as UIGrid;
-        mBossDes = sr.GetUINode("bossDes") as UILabel;
-        mBossName = sr.GetUINode("bossName") as UILabel;
-        PushScreen(sr, UILayers.PopUp );
+        mRewardRoot = screen.GetUINode("rewardRoot") as UIGrid;
+        mBossDes = screen.GetUINode("bossDes") as UILabel;
+        mBossName = screen.GetUINode("bossName") as UILabel;
+        PushScreen(screen, UILayers.PopUp );
     }    
 
     protected override void OnLeave()
