@@ -65,16 +65,16 @@ public class GameStateFaction : GameState
 		elfNode = screen.GetUINode ("Elf");
 
 		DataLinkFaction link = DataLinkFaction.Link (humanNode, DataStoreFactions, "[0]");
-		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", OnSelect);
 
 		link = DataLinkFaction.Link (dwarfNode, DataStoreFactions, "[1]");
-		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", OnSelect);
 
 		link = DataLinkFaction.Link (hobbitNode, DataStoreFactions, "[2]");
-		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", OnSelect);
 
 		link = DataLinkFaction.Link (elfNode, DataStoreFactions, "[3]");
-		link.actions.On<FactionInfo>("selectFaction", new FC.Action<FactionInfo>(OnSelect));
+		link.actions.On<FactionInfo>("selectFaction", OnSelect);
 	}
 
 	void OnSelect(FactionInfo info)

@@ -96,7 +96,7 @@ public class UINodeLockTarget : MonoBehaviour
 		{
 			string[] splits = targetID_.Split(':');
 			targetNode_ = Facade.Instance.screensManager.GetUINode(splits[0]);
-			if (!draglist == true && null!=targetNode_)
+			if (!draglist && null!=targetNode_)
 			{
 				targetNode_.eventHandler=null;
 			}

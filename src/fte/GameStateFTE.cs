@@ -619,7 +619,6 @@ public class GameStateFTE : GameState
         {
             return null;
         }
-        FTEStage stage = null;
         foreach (var v in config_.stages)
         {
             if (v.id == id)
@@ -731,11 +730,11 @@ public class GameStateFTE : GameState
             UINode node = giftCardScreen.GetUINode("ID_Battle");
             UIEventListener.Get(node.gameObject).onClick = OnClickBattle;
 
-            PushScreen(giftCardScreen, 10);
+            PushScreen(giftCardScreen, UIGroup.Screen);
         }
         else
         {
-            RemoveScreen("GiftCard", 10);
+            RemoveScreen("GiftCard", UIGroup.Screen);
             giftCardScreen = null;
         }
     }
@@ -1072,8 +1071,8 @@ public class GameStateFTE : GameState
                 {
                     FC.Debug.Log("fteStepFinish_______" + data.ToString());
                     int fte = data.Value<int>("fteId");
-                    int ste = data.Value<int>("fteStep");
-                    FinishStep(fte, ste);
+                    int stepID = data.Value<int>("fteStep");
+                    FinishStep(fte, stepID);
                 }
                 break;
             case "fteStepForce":
@@ -1090,20 +1089,20 @@ public class GameStateFTE : GameState
                         for (int i = 0; i < ldata.Count; i++)
                         {
                             int fte = 0;
-                            int ste = 0;
+                            int stepID = 0;
                             bool done = false;
-                            JObject lData = ldata[i] as JObject;
-                            if (lData.Property("fteId") != null)
+                            JObject entry = ldata[i] as JObject;
+                            if (entry.Property("fteId") != null)
                             {
-                                fte = int.Parse(lData["fteId"].ToString());
+                                fte = int.Parse(entry["fteId"].ToString());
                             }
-                            if (lData.Property("fteStep") != null)
+                            if (entry.Property("fteStep") != null)
                             {
-                                ste = int.Parse(lData["fteStep"].ToString());
+                                stepID = int.Parse(entry["fteStep"].ToString());
                             }
-                            if (lData.Property("fteStatus") != null)
+                            if (entry.Property("fteStatus") != null)
                             {
-                                done = int.Parse(lData["fteStatus"].ToString()) != 0;
+                                done = int.Parse(entry["fteStatus"].ToString()) != 0;
                             }
                             FTEStage stage = GetStage(fte);
                             if (stage != null)
@@ -1113,7 +1112,7 @@ public class GameStateFTE : GameState
                                 {
                                     foreach (FTEStep step in stage.steps)
                                     {
-                                        if (step.id <= ste)
+                                        if (step.id <= stepID)
                                         {
                                             step.done = true;
                                         }

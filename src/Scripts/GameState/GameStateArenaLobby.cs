@@ -144,12 +144,12 @@ public class GameStateArenaLobby : GameState
         needPayPrice = screen.GetUINode("TicketCost") as UILabel;
         resIcon = screen.GetUINode("ResourceIcon") as UIReference;
 
-        UINode clanActiveEnterNode = screen.GetUINode("ActivePanel");
-        eventListener = UIEventListener.Get(clanActiveEnterNode.gameObject);
+        UINode activeListNode = screen.GetUINode("ActivePanel");
+        eventListener = UIEventListener.Get(activeListNode.gameObject);
         eventListener.onClick = OnClickActveArenaList;
 
-        UINode clanExpiredEnterNode = screen.GetUINode("ExpiredPanel");
-        eventListener = UIEventListener.Get(clanExpiredEnterNode.gameObject);
+        UINode expiredListNode = screen.GetUINode("ExpiredPanel");
+        eventListener = UIEventListener.Get(expiredListNode.gameObject);
         eventListener.onClick = OnClickExpiredArenaList;
 
         UINode moreRewardsNode = screen.GetUINode("MoreRewards");
@@ -221,7 +221,7 @@ public class GameStateArenaLobby : GameState
         deckHP.SetData(powerHP);
         deckATK.SetData(powerATK);
 
-        ItemData itemData = ItemUtil.GetItemData(3);
+        ItemData itemData = ItemUtil.GetItemData(ItemTemplateValue.ItemType.ITEM_TICKET);
         ticketNum.SetData(itemData.itemCount);
     }
 

@@ -16,17 +16,17 @@ public class UIDataLinkBattleBuff : UIDataLink
 			{
 				return;
 			}
-			string effeThing = buffObj["effectId"].ToString();
-			GDS_SkillEffect effe = GDSUtil.getSkillEffect(effeThing);
+			string effectId = buffObj["effectId"].ToString();
+			GDS_SkillEffect effect = GDSUtil.getSkillEffect(effectId);
 			string figPath = string.Empty;
-			if(effe!=null)
+			if(effect!=null)
 			{
-				figPath = effe.effectImg;
-				Debug.LogWarning("+++++++++++find effectImg "+effe.effectImg);
+				figPath = effect.effectImg;
+				Debug.LogWarning("+++++++++++find effectImg "+effect.effectImg);
 			}
 			else
 			{
-				Debug.LogError("can not find effectImg "+effeThing);
+				Debug.LogError("can not find effectImg "+effectId);
 			}
 
 			UINode buffIcon = GetComponent<UINode>();

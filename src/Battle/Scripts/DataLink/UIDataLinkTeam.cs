@@ -61,10 +61,10 @@ public class UIDataLinkTeam : DataLinkPortraitBase
 		UIProgressBar hpProgress = node_.GetUINode("ID_HpProgress") as UIProgressBar;
 		UILabel hpLabel = node_.GetUINode("ID_HpNum") as UILabel;
 		
-		float hpLeftTemp = cardsData.Value<float>("HP");
-		float totalHpTemp = cardsData.Value<float>("maxHP");
-		hpProgress.SetData(hpLeftTemp/totalHpTemp);
-		hpLabel.SetData(hpLeftTemp);
+		float hp = cardsData.Value<float>("HP");
+		float maxHp = cardsData.Value<float>("maxHP");
+		hpProgress.SetData(hp/maxHp);
+		hpLabel.SetData(hp);
 
 		UINode num = node_.GetUINode("ID_TeamID");
 		if(num!=null)
@@ -74,8 +74,8 @@ public class UIDataLinkTeam : DataLinkPortraitBase
 
 		if(head_)
 		{
-			JArray aryTemp = cardsData["cards"] as JArray;
-			if((aryTemp!=null)&&(aryTemp.Count>0))
+			JArray cards = cardsData["cards"] as JArray;
+			if((cards!=null)&&(cards.Count>0))
 			{
 				UIDataLinkPortrait.Link(node_,dataStoreID_,dataPath_+".cards[0]");
 			}

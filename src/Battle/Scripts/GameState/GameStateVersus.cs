@@ -103,7 +103,7 @@ public class GameStateVersus : GameState
         Coroutines.Run(LoadScene(battleSceneName, OnSceneStart));
 
         UIScreen screen = CreateScreen(CorutineTag);
-        PushScreen(screen, 10);
+        PushScreen(screen, UIGroup.Screen);
 
         UINode Ally_Name = screen.GetUINode("ID_Name_Self");
         UINode Ally_HPProgress = screen.GetUINode("ID_HP_Progress_Self");
@@ -124,11 +124,11 @@ public class GameStateVersus : GameState
         UINode Enemy_FigureNode = screen.GetUINode("ID_EnemyFigure");
 
         // 设置自己数据
-        JObject tempData = data as JObject;
-        if(tempData.Property("self") != null)
+        JObject versusData = data as JObject;
+        if(versusData.Property("self") != null)
         {
-            JObject SelfData = tempData["self"] as JObject;
-            JObject HeroData = tempData.SelectToken("self.hero") as JObject;
+            JObject SelfData = versusData["self"] as JObject;
+            JObject HeroData = versusData.SelectToken("self.hero") as JObject;
 
             Ally_Name.SetData(PlayerInfoUtil.name);
             Ally_HPProgress.SetData(1f);
@@ -138,12 +138,12 @@ public class GameStateVersus : GameState
         
         
         // 设置敌人数据
-        if(tempData.Property("player") != null)
+        if(versusData.Property("player") != null)
         {
             UIDataLinkFigure.Link(Enemy_FigureNode, DataStoreVersus, "player.hero");
 
-            JObject PlayerData = tempData["player"] as JObject;
-            JObject HeroData = tempData.SelectToken("player.hero") as JObject;
+            JObject PlayerData = versusData["player"] as JObject;
+            JObject HeroData = versusData.SelectToken("player.hero") as JObject;
             Enemy_Name.SetData(StringUtil.GetString("card.name." + HeroData["id"].ToString()));
             Enemy_HPProgress.SetData(1f);
             Enemy_HPNumber.SetData(HeroData.Value<int>("HP"));
@@ -152,12 +152,12 @@ public class GameStateVersus : GameState
             Enemy_Level.gameObject.SetActive(false);
             Enemy_CountDown.gameObject.SetActive(false);
         }
-        else if(tempData.Property("normalBoss") != null)
+        else if(versusData.Property("normalBoss") != null)
         {
             UIDataLinkFigure.Link(Enemy_FigureNode, DataStoreVersus, "normalBoss.hero");
 
-            JObject npcBoss = tempData["normalBoss"] as JObject;
-            JObject HeroData = tempData.SelectToken("normalBoss.hero") as JObject;
+            JObject npcBoss = versusData["normalBoss"] as JObject;
+            JObject HeroData = versusData.SelectToken("normalBoss.hero") as JObject;
             Enemy_Name.SetData(StringUtil.GetString("boss.name." + npcBoss["bossId"].ToString()));
             Enemy_HPProgress.SetData(HeroData.Value<float>("HP") / HeroData.Value<float>("maxHP"));
             Enemy_HPNumber.SetData(HeroData.Value<int>("HP"));
@@ -169,17 +169,17 @@ public class GameStateVersus : GameState
             Enemy_CountDown.gameObject.SetActive(countTime > 0);
             Enemy_CountDownValue.SetData(npcBoss["downCount"]);
         }
-        else if(tempData.Property("npcBoss") != null)
+        else if(versusData.Property("npcBoss") != null)
         {
             UIDataLinkFigure.Link(Enemy_FigureNode, DataStoreVersus, "npcBoss.hero");
 
-            JObject npcBoss = tempData["npcBoss"] as JObject;
-            JObject HeroData = tempData.SelectToken("npcBoss.hero") as JObject;
+            JObject npcBoss = versusData["npcBoss"] as JObject;
+            JObject HeroData = versusData.SelectToken("npcBoss.hero") as JObject;
             Enemy_Name.SetData(StringUtil.GetString("card.name." + HeroData["id"]));
             Enemy_HPProgress.SetData(HeroData.Value<float>("HP") / HeroData.Value<float>("maxHP"));
             Enemy_HPNumber.SetData(HeroData.Value<int>("HP"));
             Enemy_Rank.gameObject.SetActive(true);
-            (Enemy_Rank as UIReference).refObject.SetData(((npcBoss as JObject).Value<string>("deckRank")).ToLower());
+            (Enemy_Rank as UIReference).refObject.SetData(npcBoss.Value<string>("deckRank").ToLower());
             Enemy_Level.gameObject.SetActive(false);
             Enemy_CountDown.gameObject.SetActive(false);
         }
@@ -190,7 +190,7 @@ public class GameStateVersus : GameState
     protected override void OnLeave()
     {
         UnloadScene(battleSceneName);
-        PopScreen(10);
+        PopScreen(UIGroup.Screen);
         Coroutines.Stop(CorutineTag);
     }
 
@@ -229,13 +229,13 @@ public class GameStateVersus : GameState
 
     public void OnClickBattle(GameStateMenu.MenuDataItem menu)
     {
-        JObject tempData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
-        if (tempData.Property("player") != null)
+        JObject versusData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
+        if (versusData.Property("player") != null)
         {
             SoundHelper.StopAMB();
             Coroutines.Run(PlayBattleAnim(), CorutineTag);
         }
-        else if(tempData.Property("normalBoss") != null || tempData.Property("npcBoss") != null)
+        else if(versusData.Property("normalBoss") != null || versusData.Property("npcBoss") != null)
         {
             if (CheckBP())
             {
@@ -243,8 +243,8 @@ public class GameStateVersus : GameState
             }
             else if (PlayerInfoUtil.maxBP < PlayerInfoUtil.totalCost)
             {
-                string temp = StringUtil.GetString("deck.saveTip.exceed");
-                ConfirmDialogeData confirmData = new ConfirmDialogeData(temp, "Tip", 
+                string tip = StringUtil.GetString("deck.saveTip.exceed");
+                ConfirmDialogeData confirmData = new ConfirmDialogeData(tip, "Tip", 
                     ConfirmDialogeData.ButtonFlag.OK, delegate(bool yes){});
                 PushState("confirmDialoge", confirmData);
             }
@@ -264,8 +264,8 @@ public class GameStateVersus : GameState
 
     bool CheckBP()
     {
-        JObject tempData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
-        int costLimit = tempData.Value<int>("costLimit");
+        JObject versusData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
+        int costLimit = versusData.Value<int>("costLimit");
         if (costLimit > 0)
         {
             return PlayerInfoUtil.curRealTimeBP >= UnityEngine.Mathf.Min(costLimit, PlayerInfoUtil.totalCost);
@@ -275,18 +275,18 @@ public class GameStateVersus : GameState
 
     void OnEnterBattle()
     {
-        JObject tempData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
-        if (tempData.Property("normalBoss") != null)
+        JObject versusData = GetDataStore(DataStoreVersus).GetValue(string.Empty) as JObject;
+        if (versusData.Property("normalBoss") != null)
         {
-            JObject normalBoss = tempData["normalBoss"] as JObject;
+            JObject normalBoss = versusData["normalBoss"] as JObject;
             GameStateBattle.BattlePVE(Util.ParseInt(normalBoss["battleId"]));
         }
-        else if (tempData.Property("npcBoss") != null)
+        else if (versusData.Property("npcBoss") != null)
         {
-            JObject npcBoss = tempData["npcBoss"] as JObject;
+            JObject npcBoss = versusData["npcBoss"] as JObject;
             GameStateBattle.BattlePVE(Util.ParseInt(npcBoss["battleId"]));
         }
-        else if (tempData.Property("player") != null)
+        else if (versusData.Property("player") != null)
         {
             GameStateBattle.BattlePVP(opponentPlayerID_, bigArenaID_, childArenaID_);
         }

@@ -20,7 +20,7 @@ public class PositionChase : MonoBehaviour
 	Vector3 offset_;
 	Vector3 currPos_;
 	float smooth_ = 1f;
-	Vector3 tempVel=Vector3.zero;
+	Vector3 velocity=Vector3.zero;
 
 	void OnEnable()
 	{
@@ -48,7 +48,7 @@ public class PositionChase : MonoBehaviour
 			return;
 
 		Vector3 newPos = target_.transform.position + offset_;
-		currPos_ = Vector3.SmoothDamp(currPos_,newPos,ref tempVel,smooth_);
+		currPos_ = Vector3.SmoothDamp(currPos_,newPos,ref velocity,smooth_);
 		this.gameObject.transform.position = currPos_;
 	}
 }

@@ -138,12 +138,12 @@ public class GameStateSmallArena : GameState
 		SetAllRivals();
 		
 		UINode gotoChromeBtn = screen.GetUINode("GoHomeBtn");
-		UIEventListener listenerGotoChrome = UIEventListener.Get(gotoChromeBtn.gameObject);
-		listenerGotoChrome.onClick = OnGotoChrome;
+		UIEventListener listener = UIEventListener.Get(gotoChromeBtn.gameObject);
+		listener.onClick = OnGotoChrome;
 		
 		UINode AddStreakOneDay = screen.GetUINode("AddStreak1Day");
-		listenerGotoChrome = UIEventListener.Get(AddStreakOneDay.gameObject);
-		listenerGotoChrome.onClick = OnClickAddStreakOneDay;
+		listener = UIEventListener.Get(AddStreakOneDay.gameObject);
+		listener.onClick = OnClickAddStreakOneDay;
 	}
 	
 	private void SetMenuAndBg()
