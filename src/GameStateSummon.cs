@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 public class GameStateSummon : GameState
 {
     public const string StateName = "summon";
-    private static Function<object> funTest = () =>
+    private static Function<object> cardCountText = () =>
     {
         return PlayerInfoUtil.currCardCount + "/" + PlayerInfoUtil.maxCardCount;
     };
@@ -44,7 +44,7 @@ public class GameStateSummon : GameState
 
         for (int i = 0; i < items.Count; i++)
         {
-			if( items[i].Value<int>( "itemId" ) == 4  ){
+			if( items[i].Value<int>( "itemId" ) == PropertyUtil.gachaTicketID  ){
                 string summonstone_path = "items[" + i + "].itemCount";
                 UIGeneralNodeLink.Link(node_summonstone, "item", summonstone_path);
             }
@@ -56,7 +56,7 @@ public class GameStateSummon : GameState
             node_item.gameObject.SetActive(false);
         }
 
-        UIGeneralNodeLink.Link(node_cardnum, "playerinfo", string.Empty, funTest);
+        UIGeneralNodeLink.Link(node_cardnum, "playerinfo", string.Empty, cardCountText);
         UINode node_close = screen.GetUINode("close");
         UIEventListener.Get(node_close.gameObject).onClick = this.OnClickClose;
 
@@ -68,9 +68,9 @@ public class GameStateSummon : GameState
         UINode node_shopbtn = ref_screen_btn.GetUINode("ShopBtn");
         UIEventListener.Get(node_shopbtn.gameObject).onClick = this.OnClickShop;
         
-        UIButtonSliced node_shopbtn_sprite = node_summonbtn as UIButtonSliced;
-        node_shopbtn_sprite.normalSliceData = node_shopbtn_sprite.pressSliceData;
-        node_shopbtn_sprite.slicedData = node_shopbtn_sprite.pressSliceData;
+        UIButtonSliced node_summonbtn_sprite = node_summonbtn as UIButtonSliced;
+        node_summonbtn_sprite.normalSliceData = node_summonbtn_sprite.pressSliceData;
+        node_summonbtn_sprite.slicedData = node_summonbtn_sprite.pressSliceData;
         
         UINode summonItemList = screen.GetUINode("SummonItemGrid");
         listLink_ = UICustomListLink.Link<DataLinkSummonItem>( summonItemList, "gachaList", "gacha");
@@ -179,8 +179,7 @@ public class GameStateSummon : GameState
         DataStore ds = GetDataStore( "gachaList" );
         if ( null == ds )
             return false;
-        JToken banner = ds.GetValue( "banner" ) as JToken;
-        JArray bannerList = banner as JArray;
+        JArray bannerList = ds.GetValue( "banner" ) as JArray;
         if ( null == bannerList || bannerList.Count <=0 )
         {
             return false;

@@ -30,13 +30,12 @@ private JObject data_;    public const string StateName = "summonAnimation";    
         UIScreen screen = CreateScreen("SummonAni");
         UINode node_click = screen.GetUINode("Click");
         UIEventListener.Get(node_click.gameObject).onClick = this.OnClick;
-        JObject _data = data as JObject;
-        data_ = _data;
+        data_ = data as JObject;
         // 存储抽卡结果信息
         GetDataStore( GameStateSummonResult.DataStore_GachaResult ).SetValue( "", data );
 
         PushScreen(screen);
-        Coroutines.Run ( LoadScene ( "summon", new Action<SceneController> ( this.OnSceneStart) ) );
+        Coroutines.Run ( LoadScene ( "summon", this.OnSceneStart ) );
     }
 
 

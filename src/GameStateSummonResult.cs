@@ -146,7 +146,7 @@ public class GameStateSummonResult : GameState
 		{
 			JObject itemJOb = array[i] as JObject;
 			int type  = itemJOb.Value<int>("type");
-			if (type == 2)
+			if (type == PropertyUtil.TypeCard)
 			{
 				int star = Util.ParseInt(itemJOb.SelectToken("extra.star"),0);
 				if (star >= 5)

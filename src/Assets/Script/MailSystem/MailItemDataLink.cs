@@ -16,10 +16,10 @@ public class MailItemDataLink : UIDataLink
     public static MailItemDataLink Link(UINode go, string dsID, string path, int nindex)
     {
         
-        UIDataLink num = go.GetComponent<UIDataLink>();
-        if (null != num)
+        UIDataLink oldLink = go.GetComponent<UIDataLink>();
+        if (null != oldLink)
         {
-            DestroyImmediate(num);
+            DestroyImmediate(oldLink);
         }
         MailItemDataLink result = go.GetComponent<MailItemDataLink>();
         if (result == null)
@@ -42,7 +42,7 @@ public class MailItemDataLink : UIDataLink
         this.m_TimeLabel = go.GetUINode("TimeLabel") as UILabel;
         UIReference uipicnode = go.GetUINode("uipicRef") as UIReference;
         UIReference logonode = go.GetUINode("logoRef") as UIReference;
-        UINode clickNode = go.GetUINode("ClickCheckBox") as UINode;
+        UINode clickNode = go.GetUINode("ClickCheckBox");
 
         UIHelper.Visiable(m_SubjectLabel, true);
         UIHelper.SetClick(clickNode, OnClickCheckBox);

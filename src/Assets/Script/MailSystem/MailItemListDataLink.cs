@@ -32,7 +32,7 @@ public class MailItemListDataLink : UIDataListLink
                 var mailItemDataLink = MailItemDataLink.Link(go, dataStoreID, dataPath + "[" + index + "]", index);
                 break;
             case GameStateMail.ECheckType.Notifications:
-                var cidr = NotificationItemDataLink.Link(go, dataStoreID, dataPath + "[" + index + "]", index);
+                var notificationItemDataLink = NotificationItemDataLink.Link(go, dataStoreID, dataPath + "[" + index + "]", index);
                 break;
         }
 	}

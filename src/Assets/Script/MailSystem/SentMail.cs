@@ -100,8 +100,7 @@ public class SentMail : MailBase
 
 			foreach (int id in lstIds)
 			{
-                int varID = id;
-				m_SentMailList.mails.RemoveAll(x=>x.mailId == varID);
+				m_SentMailList.mails.RemoveAll(x=>x.mailId == id);
 			}
 			
             RefreshDataStore();

@@ -43,31 +43,31 @@ public class InventoryDataListLink : UIGeneralListLink
 
 	public static InventoryDataListLink Link(UINode go, string dsID, string path)
 	{
-		var supply = go.GetComponent<InventoryDataListLink>();
-		if (supply == null)
-			supply = go.gameObject.AddComponent<InventoryDataListLink>();
-		supply.dataStoreID = dsID;
-		supply.dataPath = path;
-		supply.Sync();
-		return supply;
+		var link = go.GetComponent<InventoryDataListLink>();
+		if (link == null)
+			link = go.gameObject.AddComponent<InventoryDataListLink>();
+		link.dataStoreID = dsID;
+		link.dataPath = path;
+		link.Sync();
+		return link;
 	}
 
 	public override void LinkListItem(UINode go, int index)
 	{
-		var supply = InventoryItemDataLink.LinkMe(go, dataStoreID, dataPath + "[" + index + "]", index);
-        supply.parent = this;
-        supply.index = index;
-        supply.showSignWhenNoting = true;
+		var link = InventoryItemDataLink.LinkMe(go, dataStoreID, dataPath + "[" + index + "]", index);
+        link.parent = this;
+        link.index = index;
+        link.showSignWhenNoting = true;
 
         if(currentSelect == index)
         {
-            supply.ShowRing(true);
+            link.ShowRing(true);
         }
         else
         {
-            supply.ShowRing(false);
+            link.ShowRing(false);
         }
-		supply.Sync();
+		link.Sync();
 	}
 
 	public void OnItemClick(int index, InventoryItemDataLink node)

@@ -132,12 +132,12 @@ public class GameInventoryState : GameState
         mDragPanel = node.parent;
         //道具面板按钮
         node = screen.GetUINode("item_tab_btn");
-        UIEventListener.Get(((UIButtonSliced)node).gameObject).onClick = OnItemButtonClick;
+        UIEventListener.Get(node.gameObject).onClick = OnItemButtonClick;
         mItemButton = node as UIButtonSliced;
         mItemButton.SetChecked(true);
         //卡片面板按钮
         node = screen.GetUINode("card_tab_btn");
-        UIEventListener.Get(((UIButtonSliced)node).gameObject).onClick = OnCardButtonClick;
+        UIEventListener.Get(node.gameObject).onClick = OnCardButtonClick;
         mCardButton = node as UIButtonSliced;
         //默认不显示详细信息
         mSelectItem = screen.GetUINode("iv_select_item");
@@ -195,7 +195,7 @@ public class GameInventoryState : GameState
         ActiveState("Background", "Art/Common/background/common_bg");
     }
 
-    private void SetMenu2()
+    private void SetCardTabMenu()
     {
         DisableState("menu");
         GameStateMenu.MenuData mdata = new GameStateMenu.MenuData();
@@ -359,7 +359,7 @@ public class GameInventoryState : GameState
     }
     bool CanItemUse (int id)
     {
-        if (id == 2)            //精力药水
+        if (id == PropertyUtil.apItemID)            //精力药水
         {
             DataStoreJson dsj = Facade.Instance.dataStoreManager.GetDataStore("playerinfo") as DataStoreJson;
             if (dsj != null)
@@ -377,7 +377,7 @@ public class GameInventoryState : GameState
                 }
             }
         }
-        if (id == 1)        //魔力药水
+        if (id == PropertyUtil.bpItemID)        //魔力药水
         {
             DataStoreJson dsj = Facade.Instance.dataStoreManager.GetDataStore("playerinfo") as DataStoreJson;
             if (dsj != null)
@@ -503,7 +503,7 @@ public class GameInventoryState : GameState
             {
                 int type = jtoken[i].Value<int>("type");
                 int id = jtoken[i].Value<int>("subType");
-                if (type == 1 && id == 12) 
+                if (type == PropertyUtil.TypeItem && id == 12) 
                 {
                     // 碎片卡牌不显示在背包里
                     continue;
@@ -517,17 +517,17 @@ public class GameInventoryState : GameState
                 if (num > stackNum && stackNum != 0)
                 {
                     temp = string.Empty;
-                    int count1 = num / stackNum;    // 需要占用的格子数
-                    for (int j = 0; j < count1; j++)
+                    int fullStacks = num / stackNum;    // 需要占用的格子数
+                    for (int j = 0; j < fullStacks; j++)
                     {
                         temp += buildItem(type, id, stackNum);   // 生成满堆叠数量的格子数据
                         mCurrentItemNumber++;   // 道具种类数量
                     }
 
-                    int count2 = num % stackNum;    // 不足堆叠数量的格子数据
-                    if (count2 > 0)
+                    int rest = num % stackNum;    // 不足堆叠数量的格子数据
+                    if (rest > 0)
                     {
-                        temp += buildItem(type, id, count2);
+                        temp += buildItem(type, id, rest);
                         mCurrentItemNumber++;   // 道具种类数量
                     }
                 }
@@ -550,8 +550,7 @@ public class GameInventoryState : GameState
                 jsondata += zero;
             }
             jsondata += "]}";
-            JToken su = JSON.ParseObject(jsondata) as JToken;
-            GameState.GetDataStore(DataStore_Inventory_Items).SetValue(string.Empty, su);
+            GameState.GetDataStore(DataStore_Inventory_Items).SetValue(string.Empty, JSON.ParseObject(jsondata) as JToken);
 
             if (mPlayerInfo != null && isShow)
                 mPlayerInfo.SetBagInfo(inverntoryInfo);
@@ -563,15 +562,15 @@ public class GameInventoryState : GameState
     }
 
     // 生成物品数据
-    private string buildItem(int p1, int p2, int p3)
+    private string buildItem(int type, int subType, int count)
     {
         string strItem = string.Empty;
         strItem += "{'type':'";
-        strItem += p1.ToString();
+        strItem += type.ToString();
         strItem += "','subType':'";
-        strItem += p2.ToString();
+        strItem += subType.ToString();
         strItem += "','count':'";
-        strItem += p3.ToString();
+        strItem += count.ToString();
         strItem += "'},";
         return strItem;
     }
@@ -581,7 +580,7 @@ public class GameInventoryState : GameState
         if (isShow)
         {
             if (mCurrentTab == CurrentTab.CT_CARD)
-                SetMenu2();
+                SetCardTabMenu();
             else
                 SetMenu();
         }
@@ -708,19 +707,19 @@ public class GameInventoryState : GameState
                 case 8:
                         _sfx = "UI/Inventory/GoldPack/Use";
                     break;
-                case 1:
+                case PropertyUtil.bpItemID:
                         _sfx = "UI/Inventory/Mana/Use";
                     break;
-                case 2:
+                case PropertyUtil.apItemID:
                         _sfx = "UI/Inventory/Potion/Use";
                     break;
-                case 3:
+                case PropertyUtil.arenaTicketID:
                         _sfx = "UI/Inventory/Other/Use";
                         break;
-                    case 4:
+                    case PropertyUtil.gachaTicketID:
                         _sfx = "UI/Inventory/SummonStone/Use";
                         break;
-                    case 5:
+                    case PropertyUtil.nameItemID:
                         _sfx = "UI/Inventory/Other/Use";
                         break;
                     default:
@@ -742,19 +741,19 @@ public class GameInventoryState : GameState
                     case 8:
                         _sfx = "UI/Inventory/GoldPack/Select";
                         break;
-                    case 1:
+                    case PropertyUtil.bpItemID:
                         _sfx = "UI/Inventory/Mana/Select";
                         break;
-                    case 2:
+                    case PropertyUtil.apItemID:
                         _sfx = "UI/Inventory/Potion/Select";
                         break;
-                    case 3:
+                    case PropertyUtil.arenaTicketID:
                         _sfx = "UI/Inventory/Other/Select";
                         break;
-                    case 4:
+                    case PropertyUtil.gachaTicketID:
                         _sfx = "UI/Inventory/SummonStone/Select";
                         break;
-                    case 5:
+                    case PropertyUtil.nameItemID:
                         _sfx = "UI/Inventory/Other/Select";
                         break;
                     default:

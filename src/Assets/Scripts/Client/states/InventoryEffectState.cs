@@ -39,7 +39,7 @@ public class InventoryEffectState: GameState {
         UIEventListener.Get(node.gameObject).onAnimationEnd = OnAnimationEnd;
 
         PushScreen(screen);
-        SetMenu2();
+        HideMenu();
 
         CommonItemDataLink link = CommonItemDataLink.Link(mItemRoot, DataStore_OpenChest, "assets[0]");
         link.ShowBg(false);
@@ -100,7 +100,7 @@ public class InventoryEffectState: GameState {
         }
     }
 
-    void SetMenu2()
+    void HideMenu()
     {
         DisableState("menu");
         DisableState("Background");

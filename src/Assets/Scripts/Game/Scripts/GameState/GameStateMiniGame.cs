@@ -223,8 +223,8 @@ public partial class GameStateMiniGame : GameState
             {
                 m_iconNode.gameObject.SetActive(true);
                 Node_CostToken.gameObject.SetActive(false);
-                UIReference ICord = m_iconNode as UIReference;
-                ICord.refObject.SetData(PropertyUtil.GetPurchaseIcon(3, 6));
+                UIReference iconRef = m_iconNode as UIReference;
+                iconRef.refObject.SetData(PropertyUtil.GetPurchaseIcon(PropertyUtil.TypeRes, PLAYER_SUBTYPE.ST_GEMS));
             }
             m_seedNum.SetData(nHaveCount);
         }, new string[] { MiniGameDataStore, "inventory", "playerinfo" });
@@ -343,7 +343,7 @@ public partial class GameStateMiniGame : GameState
         GameObject boxPrefab = n.data;
         if (null == boxPrefab)
             yield break;
-        GameObject obj = UnityEngine.Object.Instantiate(boxPrefab) as GameObject;
+        GameObject obj = UnityEngine.Object.Instantiate(boxPrefab);
         
         obj.transform.parent = (node).gameObject.transform;
         UINode tempNode = obj.GetComponent<UINode>();

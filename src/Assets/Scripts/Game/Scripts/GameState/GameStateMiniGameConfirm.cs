@@ -59,9 +59,9 @@ public class GameStateMiniGameConfirm : GameState
                     {
                         PopState();
                         GameStateMiniGame.ResetOpt();
-                        string suffix = StringUtil.GetString("mg.harvestKeep.desc" + GameStateMiniGame.minisuffix);
+                        string message = StringUtil.GetString("mg.harvestKeep.desc" + GameStateMiniGame.minisuffix);
 
-                        ConfirmDialogeData dlgData = new ConfirmDialogeData(suffix, string.Empty, ConfirmDialogeData.ButtonFlag.OK, null);
+                        ConfirmDialogeData dlgData = new ConfirmDialogeData(message, string.Empty, ConfirmDialogeData.ButtonFlag.OK, null);
                         GameState.PushState("confirmDialoge", dlgData);
                     }
 
@@ -95,19 +95,19 @@ public class GameStateMiniGameConfirm : GameState
                 return;
             }
             int iHave = PropertyUtil.GetItemCount( (int)PropertyUtil.ItemSubType.MINIGAMEITEM );
-            int have = GameStateMiniGame.miniGameVO.token - iHave % GameStateMiniGame.miniGameVO.token;
-            string str = StringUtil.GetString("mg.harvestDismiss.desc" + GameStateMiniGame.minisuffix, new string[]{have.ToString()});
+            int needed = GameStateMiniGame.miniGameVO.token - iHave % GameStateMiniGame.miniGameVO.token;
+            string str = StringUtil.GetString("mg.harvestDismiss.desc" + GameStateMiniGame.minisuffix, new string[]{needed.ToString()});
             m_InfoTipNode.SetData(str);
         }, ExDataKey);
         
-        UINode okbtn = screen.GetUINode("savebtn");//keepreward
-        UIEventListener.Get(okbtn.gameObject).onClick = this.OnKeepReward;
+        UINode savebtn = screen.GetUINode("savebtn");//keepreward
+        UIEventListener.Get(savebtn.gameObject).onClick = this.OnKeepReward;
 
         UINode cancelbtn = screen.GetUINode("cancelbtn");//dismissReward
         UIEventListener.Get(cancelbtn.gameObject).onClick = this.OnDiscardReward;
 
-        UINode btn = screen.GetUINode("okbtn");
-        UIEventListener.Get(btn.gameObject).onClick = this.OnOK;
+        UINode okbtn = screen.GetUINode("okbtn");
+        UIEventListener.Get(okbtn.gameObject).onClick = this.OnOK;
 
         UIScreen screen_mask = CreateScreen("ScreenMask");
 
@@ -135,7 +135,6 @@ public class GameStateMiniGameConfirm : GameState
                 JObject rewardVO = GameStateMiniGame.miniGameVO.reward[GameStateMiniGame.miniGameVO.position - 1];
                 if (rewardVO != null)
                 {
-                    JToken subType = rewardVO.SelectToken("subType");
                     int nType = rewardVO.Value<int>("type");//receiptType 道具は1　ゴールドは3　ジェムは6　カードは2
 
                     int nSubType = 0;
@@ -148,12 +147,12 @@ public class GameStateMiniGameConfirm : GameState
                         nSubType = rewardVO.Value<int>("subtype");
                     }
 
-                    if (nType == 1)
+                    if (nType == PropertyUtil.TypeItem)
                     {
                         m_titleNode.SetData(StringUtil.GetString("item.name." + nSubType));
                         m_Desp.SetData(StringUtil.GetString("item.desc." + nSubType));
                     }
-                    else if (nType == 2)
+                    else if (nType == PropertyUtil.TypeCard)
                     {
                         m_titleNode.SetData(StringUtil.GetString("card.name." + nSubType));
                         int nSkillId = 0;
