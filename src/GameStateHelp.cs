@@ -136,8 +136,8 @@ public class GameStateHelp : GameState
 		
 		m_fOffset = m_TitleClone.position.y;
 		
-		UINode readmeNode = screen.GetUINode("close");
-		UIEventListener evListener = UIEventListener.Get(readmeNode.gameObject);
+		UINode closeNode = screen.GetUINode("close");
+		UIEventListener evListener = UIEventListener.Get(closeNode.gameObject);
 		evListener.onClick = this.OnClose;
 		
 		CreateMenus();
@@ -178,24 +178,24 @@ public class GameStateHelp : GameState
 		if(null == m_dicHelp || null == m_btnClone || null == m_TitleClone)
 			return;
 		
-		foreach(KeyValuePair<string, GDS_HelpItem[]> helpItem in m_dicHelp)
+		foreach(KeyValuePair<string, GDS_HelpItem[]> section in m_dicHelp)
 		{
 			//CREATE TITLE!!!!!!!
-			UINode title = UnityEngine.Object.Instantiate(m_TitleClone) as UINode;
-			CreateLabel(title, helpItem.Key);
+			UINode title = UnityEngine.Object.Instantiate(m_TitleClone);
+			CreateLabel(title, section.Key);
 			
-			for(int i = 0; i < helpItem.Value.Length ; i++)
+			for(int i = 0; i < section.Value.Length ; i++)
 			{
-				if(helpItem.Value[i].buttonId == 100)
+				if(section.Value[i].buttonId == 100)
 					continue;
 
-				UINode newNode = UnityEngine.Object.Instantiate(m_btnClone) as UINode;
+				UINode newNode = UnityEngine.Object.Instantiate(m_btnClone);
 				newNode.parent = m_Parent;
 				newNode.transform.parent = m_Parent.transform;
 				newNode.eventHandler = m_Parent;
 				
 				BtnMenu btnMenu = new BtnMenu();
-				btnMenu.Init(this, newNode, helpItem.Value[i], m_Parent);
+				btnMenu.Init(this, newNode, section.Value[i], m_Parent);
 				
 				m_lstNode.Add(newNode);
 				m_lstMenus.Add(btnMenu);

@@ -1172,8 +1172,6 @@ public class GameStateFTE : GameState
             "ArtOTA/Figure/24004"
         };
 
-    private static Dictionary<string, int> gm;
-
     protected override void OnEnter(object data)
     {
         

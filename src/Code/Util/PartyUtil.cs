@@ -61,8 +61,8 @@ public class PartyUtil
 				allCardsDictionary_ = new Dictionary<int, DeckItemVO>();
 				for(int i = 0, len = allCardsArray_.Length; i < len; i++)
 				{
-					DeckItemVO temp = allCardsArray_[i];
-					allCardsDictionary_[temp.gid] = temp;
+					DeckItemVO card = allCardsArray_[i];
+					allCardsDictionary_[card.gid] = card;
 				}
 			}
 			return allCardsDictionary_;
@@ -148,7 +148,7 @@ public class PartyUtil
 	private static string GetDeckRankByStar(List<DeckItemVO> deckItems)
 	{
 		int total = 0;
-		int avgStar = 0;
+		int starSum = 0;
 		int count = 0;
 		float power = 1;
 		int lv = 0;
@@ -159,7 +159,7 @@ public class PartyUtil
 				if(item != null)
 				{
 					count++;
-					avgStar += item.star;
+					starSum += item.star;
 					total += item.HP;
 					total += item.ATK;
 					if(item.evolveLevel > 1)
@@ -170,7 +170,7 @@ public class PartyUtil
 			}
 			if(count > 0)
 			{
-				int finalStar = avgStar / count;
+				int finalStar = starSum / count;
 				if(finalStar > 2)
 				{
 					power += 0.1f * (finalStar - 2);

@@ -35,7 +35,7 @@ public class GameStateBackground : FC.State.GameState
         FC.UI.UIScreen screen = CreateScreen("background");
         FC.UI.UINode node = screen.GetUINode("ID_BackGround");
         node.SetData(data.ToString());
-        PushScreen( screen, 0 );
+        PushScreen( screen, UIGroup.Background );
     }
 
     protected override void OnLeave()

@@ -155,11 +155,11 @@ public class GameStateLoading : FC.State.GameState
     {
         UINode uiProgress =  uiLoading.GetUINode("ID_Progress");
         UINode uiProgressText =  uiLoading.GetUINode("ID_ProgressText");
-        int progress = Mathf.RoundToInt(progressAnim_ * 100);
+        int percent = Mathf.RoundToInt(progressAnim_ * 100);
         uiProgress.SetData(progressAnim_);
-        uiProgressText.SetData(progress.ToString() + "%");  
+        uiProgressText.SetData(percent.ToString() + "%");  
         
-        if(progress >= 100)
+        if(percent >= 100)
         {
             GameState.DisableState(StateName);
             isLoadingShow = false;

@@ -28,8 +28,6 @@ public class GameStateCardDesc:GameState
     private UINode cancelBtn;
     private UINode okBtn;
 
-    static Dictionary<string, int> gl;
-
     public override void Initialize ()
     {
         CreateDataStoreClass<GameStateFaction.FactionInfo>(FactionDesc);
@@ -58,16 +56,16 @@ public class GameStateCardDesc:GameState
         GetDataStore(FactionDesc).SetValue(string.Empty, data);
         //ui
         UIScreen screen = CreateScreen(StateName);
-        PushScreen(screen, 10);
+        PushScreen(screen, UIGroup.Screen);
         UIReference portrait = screen.GetUINode("ID_Portait") as UIReference;
         figure = portrait.refObject;
         starDesc = screen.GetUINode("ID_StarDesc");
         cancelBtn = screen.GetUINode("Cancel");
-        UIEventListener elib = UIEventListener.Get(cancelBtn.gameObject);
-        elib.onClick = OnCancel;
+        UIEventListener listener = UIEventListener.Get(cancelBtn.gameObject);
+        listener.onClick = OnCancel;
         okBtn = screen.GetUINode("Confirm");
-        elib = UIEventListener.Get(okBtn.gameObject);
-        elib.onClick = OnConfirm;
+        listener = UIEventListener.Get(okBtn.gameObject);
+        listener.onClick = OnConfirm;
         UIDataLinkPortrait.Link(figure, FactionDesc, "card", -1);
         UILabel starLabel = screen.GetUINode("StarLabel") as UILabel;
         string starString = StringUtil.GetString("fte.desc.star");
@@ -115,8 +113,8 @@ public class GameStateCardDesc:GameState
     {
         if (GameStateFTE.IsOfflineFte)
         {
-            int id = (int)GetDataStore(FactionDesc).GetValue("factionID");
-            GameStateFTE.FTESelectRace = id;
+            int factionID = (int)GetDataStore(FactionDesc).GetValue("factionID");
+            GameStateFTE.FTESelectRace = factionID;
             GameStateFTE.EmitFTEMsgs(1000, 1);
             GameStateFTE gameState = FC.Facade.Instance.stateManager.GetState("FTE") as GameStateFTE;
             if (gameState != null)

@@ -142,8 +142,8 @@ internal class GameStatePlayerInfo : GameState
 
     private void parseItemPrice(string origiStr, ref int result)
     {
-        string[] tmpstr = origiStr.Split(new char[] { ':' });
-        int.TryParse(tmpstr[1], out result);
+        string[] parts = origiStr.Split(new char[] { ':' });
+        int.TryParse(parts[1], out result);
     }
 
     private void getExpString(out string result)
@@ -177,10 +177,10 @@ internal class GameStatePlayerInfo : GameState
         string maxAPStr = data.Value<string>("maxAP");
         string curBPStr = data.Value<string>("curBP");
         string maxBPStr = data.Value<string>("maxBP");
-        string tmpAP = (curAPStr + "/" + maxAPStr);
-        string tmpBP = (curBPStr+ "/" + maxBPStr);
-        apValue.SetData(tmpAP);
-        bpValue.SetData(tmpBP);               
+        string apText = (curAPStr + "/" + maxAPStr);
+        string bpText = (curBPStr+ "/" + maxBPStr);
+        apValue.SetData(apText);
+        bpValue.SetData(bpText);               
 
         // float to show the ap bar progress drag
         curApNum = float.Parse(curAPStr);
@@ -193,11 +193,11 @@ internal class GameStatePlayerInfo : GameState
 
         float curExpNum = data.Value<float>("exp");
         float lastExp = data.Value<float>("lastExp");
-        float nextExp = data.Value<float>("nextExp"); ;
+        float nextExp = data.Value<float>("nextExp");
         float showCurExp = curExpNum - lastExp;
         float showMaxExp = nextExp - lastExp;
-        string tmpExp = showCurExp.ToString() + "/" + showMaxExp.ToString();
-        expValue.SetData(tmpExp);
+        string expText = showCurExp.ToString() + "/" + showMaxExp.ToString();
+        expValue.SetData(expText);
         expBar.SetProgress(showCurExp / showMaxExp);
     }
 
@@ -210,10 +210,10 @@ internal class GameStatePlayerInfo : GameState
         string maxAPStr = playerInfoData.info.maxAP.ToString();
         string curBPStr = playerInfoData.info.curBP.ToString();
         string maxBPStr = playerInfoData.info.maxBP.ToString();
-        string tmpAP = (curAPStr + "/" + maxAPStr);
-        string tmpBP = (curBPStr + "/" + maxBPStr);
-        apValue.SetData(tmpAP);
-        bpValue.SetData(tmpBP);
+        string apText = (curAPStr + "/" + maxAPStr);
+        string bpText = (curBPStr + "/" + maxBPStr);
+        apValue.SetData(apText);
+        bpValue.SetData(bpText);
 
         // float to show the ap bar progress drag
         curApNum = float.Parse(curAPStr);
@@ -229,8 +229,8 @@ internal class GameStatePlayerInfo : GameState
         float nextExp = playerInfoData.info.nextExp;
         float showCurExp = curExpNum - lastExp;
         float showMaxExp = nextExp - lastExp;
-        string tmpExp = showCurExp.ToString() + "/" + showMaxExp.ToString();
-        expValue.SetData(tmpExp);
+        string expText = showCurExp.ToString() + "/" + showMaxExp.ToString();
+        expValue.SetData(expText);
         expBar.SetProgress(showCurExp / showMaxExp);
     }
 
@@ -245,8 +245,8 @@ internal class GameStatePlayerInfo : GameState
         }
         else
         {
-            string tmpWord = StringUtil.GetString("chrome.stamina.confirmation");
-            ConfirmDialogeData data = new ConfirmDialogeData(tmpWord, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
+            string promptMsg = StringUtil.GetString("chrome.stamina.confirmation");
+            ConfirmDialogeData data = new ConfirmDialogeData(promptMsg, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
             PushState("confirmDialoge", data);
         }
     }
@@ -262,8 +262,8 @@ internal class GameStatePlayerInfo : GameState
         }
         else
         {
-            string tmpWord = StringUtil.GetString("chrome.mana.confirmation");
-            ConfirmDialogeData data = new ConfirmDialogeData(tmpWord, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
+            string promptMsg = StringUtil.GetString("chrome.mana.confirmation");
+            ConfirmDialogeData data = new ConfirmDialogeData(promptMsg, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
             PushState("confirmDialoge", data);
         }
     }
@@ -303,8 +303,8 @@ internal class GameStatePlayerInfo : GameState
         UINode UCCNode = root.GetUINode("PlayerInfo_UCC");
         UINode PRNode = root.GetUINode("RankValue");
         UINode GuildNode = root.GetUINode("GuildName");
-        UINode ApBar = root.GetUINode("apBar_apTex");
-        UINode BpBar = root.GetUINode("bpBar_BpTex");
+        UINode apBarTex = root.GetUINode("apBar_apTex");
+        UINode bpBarTex = root.GetUINode("bpBar_BpTex");
         UINode AVALUENode = root.GetUINode("ApValue");
         apValue = AVALUENode as UILabel;
         UINode BVALUENode = root.GetUINode("BpValue");
@@ -317,32 +317,25 @@ internal class GameStatePlayerInfo : GameState
         expBar = root.GetUINode("levelExpBar") as UIProgressBar;
 
         UILabel IDNAME = root.GetUINode("ID_NAME") as UILabel;
-        string tmpWord_ID_NAME = StringUtil.GetString("common.name");
-        IDNAME.SetData(tmpWord_ID_NAME);
+        IDNAME.SetData(StringUtil.GetString("common.name"));
 
         UILabel IDWORLD = root.GetUINode("ID_WORLD") as UILabel;
-        string tmpWord_ID_WORLD = StringUtil.GetString("common.world");
-        IDWORLD.SetData(tmpWord_ID_WORLD);
+        IDWORLD.SetData(StringUtil.GetString("common.world"));
 
         UILabel BOSSWINS = root.GetUINode("ID_BOSSWINS") as UILabel;
-        string tmpWord_BOSSWINS = StringUtil.GetString("common.bossWins");
-        BOSSWINS.SetData(tmpWord_BOSSWINS);
+        BOSSWINS.SetData(StringUtil.GetString("common.bossWins"));
 
         UILabel LSKS = root.GetUINode("ID_LSKS") as UILabel;
-        string tmpWord_ID_LSKS = StringUtil.GetString("common.longeststreak");
-        LSKS.SetData(tmpWord_ID_LSKS);
+        LSKS.SetData(StringUtil.GetString("common.longeststreak"));
 
         UILabel UCC = root.GetUINode("ID_UCC") as UILabel;
-        string tmpWord_ID_UCC = StringUtil.GetString("common.uniquecardscollected");
-        UCC.SetData(tmpWord_ID_UCC);
+        UCC.SetData(StringUtil.GetString("common.uniquecardscollected"));
 
         UILabel PR = root.GetUINode("ID_PR") as UILabel;
-        string tmpWord_ID_PR = StringUtil.GetString("common.deckRank");
-        PR.SetData(tmpWord_ID_PR);
+        PR.SetData(StringUtil.GetString("common.deckRank"));
 
         UILabel PF = root.GetUINode("Profile") as UILabel;
-        string tmpWord_ID_PROFILE = StringUtil.GetString("profile.title");
-        PF.SetData(tmpWord_ID_PROFILE);
+        PF.SetData(StringUtil.GetString("profile.title"));
 
         UINode nameEditBtn = root.GetUINode("NameEditBtn");
         UIEventListener nameEditBtnListener = UIEventListener.Get(nameEditBtn.gameObject);
@@ -354,14 +347,14 @@ internal class GameStatePlayerInfo : GameState
         UIEventListener apBarListener = UIEventListener.Get(apBar.gameObject);
         apBarListener.onClick = OnClickApBar;
 
-        UIEventListener apBarListener1 = UIEventListener.Get(ApBar.gameObject);
-        apBarListener1.onClick = OnClickApBar;
+        UIEventListener apBarTexListener = UIEventListener.Get(apBarTex.gameObject);
+        apBarTexListener.onClick = OnClickApBar;
 
         UIEventListener bpBarListener = UIEventListener.Get(bpBar.gameObject);
         bpBarListener.onClick = OnClickBpBar;
 
-        UIEventListener bpBarListener1 = UIEventListener.Get(BpBar.gameObject);
-        bpBarListener1.onClick = OnClickBpBar;
+        UIEventListener bpBarTexListener = UIEventListener.Get(bpBarTex.gameObject);
+        bpBarTexListener.onClick = OnClickBpBar;
 
         UINode goChrome = root.GetUINode("GoChrome");
         UIEventListener chromeListener = UIEventListener.Get(goChrome.gameObject); 
@@ -384,8 +377,8 @@ internal class GameStatePlayerInfo : GameState
             
             InitDataStore(playerInfoData.info.leaderCard);
             UIReference reference = root.GetUINode("Card")as UIReference;
-            UINode goo = reference.refObject;            
-            UIDataLinkFigure.Link( goo, DataStore_PlayerInfoCard, string.Empty );
+            UINode figureNode = reference.refObject;            
+            UIDataLinkFigure.Link( figureNode, DataStore_PlayerInfoCard, string.Empty );
         }
         else
         {
@@ -410,16 +403,16 @@ internal class GameStatePlayerInfo : GameState
             UpDateApBpExpBar(dataObj);        
 
             //update the player rank.
-            string hasSquadRank = PartyUtil.GetDeckRankByStar( DeckProxy.PartyType.QUEST );
-            (PRNode as UISpriteAtlas).spriteName = hasSquadRank;
+            string deckRank = PartyUtil.GetDeckRankByStar( DeckProxy.PartyType.QUEST );
+            (PRNode as UISpriteAtlas).spriteName = deckRank;
 
             List<DeckItemVO> leaders = PartyUtil.GetAllLeader(DeckProxy.PartyType.QUEST );
             if (leaders.Count > 0)
             {
                 InitDataStore(leaders[0]);
                 UIReference reference = root.GetUINode("Card")as UIReference;
-                UINode goo = reference.refObject;
-                UIDataLinkFigure.Link(goo, DataStore_PlayerInfoCard, string.Empty);
+                UINode figureNode = reference.refObject;
+                UIDataLinkFigure.Link(figureNode, DataStore_PlayerInfoCard, string.Empty);
             }
         }
 

@@ -230,7 +230,7 @@ class GameStateChrome: GameState
 
         SetMenu();
 
-        PushScreen(screen, 10);
+        PushScreen(screen, UIGroup.Screen);
 
         Coroutines.NextFrame(CheckLoginRewardAndBeginnerOffer);
 
@@ -348,7 +348,7 @@ class GameStateChrome: GameState
         s_miniGamePath = string.Empty;
 
 
-        PopScreen(10);
+        PopScreen(UIGroup.Screen);
  
         GameState.DisableState("menu");
         GameState.DisableState("ChatDialoge");
