@@ -1,4 +1,4 @@
-// A short example of ChatSocket (no screen of the fragment owns it), against the server stand-in's chat relay at
+// A short example of ChatSocket (no screen of the game owns it), against the server stand-in's chat relay at
 // the chatHost/chatPort of src/Resources/config.json: two users log in, talk in their group, whisper, send a text
 // the relay refuses, use the ignore list, and log in again after the connection drops.
 using System;

@@ -222,7 +222,7 @@ namespace UnityEngine
 			{
 				if (!co.owner || !co.owner.gameObject.activeInHierarchy) { co.stopped = true; return; }
 				object wait = co.waitFor;
-				if (wait is WaitForSeconds ws)
+				if (wait is WaitForSeconds)
 				{
 					if (co.until > Time.time) return;
 				}

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The chat jobs: ChatSocket against the server stand-in's chat relay, its owner played by the test.
+	// ChatSocket against the server stand-in's chat relay, its owner played by the test.
 	public class ChatTests : IActionHandler, IDisposable
 	{
 		readonly ChatRelay relay = new ChatRelay(0);

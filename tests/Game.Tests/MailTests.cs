@@ -12,7 +12,7 @@ using static Game.Tests.GameHarness;
 
 namespace Game.Tests
 {
-	// Stands in for a mail detail screen (outside the fragment): keeps what it is entered with.
+	// Stands in for a mail detail screen (not in this project): keeps what it is entered with.
 	class MailInfoProbe : GameState
 	{
 		readonly string name;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Facebook binding, Game Center, and the components no screen of the fragment uses (battle team panel, guild shop row).
+	// Facebook binding, Game Center, and the components no screen of the game uses (battle team panel, guild shop row).
 	public class SocialTests
 	{
 		[Fact]

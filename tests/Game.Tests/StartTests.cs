@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The jobs of the foundation: start, loading and connecting.
+	// Start, loading and connecting.
 	public class StartTests
 	{
 		[Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Stands in for the card profile screen (outside the fragment): keeps what it is entered with.
+	// Stands in for the card profile screen (not in this project): keeps what it is entered with.
 	class CardProfileProbe : GameState
 	{
 		public readonly List<CardProfileData> entered = new List<CardProfileData>();

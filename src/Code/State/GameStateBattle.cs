@@ -1,7 +1,7 @@
 using FC.State;
 using Newtonsoft.Json.Linq;
 
-// Entry points of the battle, whose screen is outside the fragment: each pushes "battle" with its parameters.
+// Entry points of the battle, whose screen is not in this project: each pushes "battle" with its parameters.
 public class GameStateBattle
 {
 	public const string StateName = "battle";

@@ -1,7 +1,7 @@
 using FC;
 using FC.State;
 
-// Entry points of the card profile screen (outside the fragment, id "CardProfile").
+// Entry points of the card profile screen (not in this project, id "CardProfile").
 public class GameStateCardProfile
 {
 	public const string StateName = "CardProfile";

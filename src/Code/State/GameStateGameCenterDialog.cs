@@ -1,4 +1,4 @@
-// The Game Center dialog is outside the fragment; PlayerInfoUtil reads the data it keeps.
+// The Game Center dialog is not in this project; PlayerInfoUtil reads the data it keeps.
 public class GameStateGameCenterDialog
 {
 	public static BasePlayerInfo mGameCenterData;

@@ -1,4 +1,4 @@
-// The party screens ("MainParty", "EditParty") are outside the fragment: only the members callers use.
+// The party screens ("MainParty", "EditParty") are not in this project: only the members callers use.
 public class GameStateBaseParty
 {
 	public class PartyParam

@@ -1,4 +1,4 @@
-// The server selection screen is outside the fragment; StringUtil reads its test switch.
+// The server selection screen is not in this project; StringUtil reads its test switch.
 public class GameStateSelectServer
 {
 	public static bool stringTest;

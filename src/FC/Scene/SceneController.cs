@@ -45,7 +45,7 @@ namespace FC.Scene
 			GameObject go = new GameObject(name);
 			SceneController sc = go.AddComponent<SceneController>();
 			loaded_[name] = sc;
-			Camera cam = sc.camera;
+			_ = sc.camera;
 			yield return null;
 			if (sc != null && onStart != null) onStart(sc);
 		}

@@ -27,7 +27,7 @@ namespace FC.UI
 
 		public virtual void OnDataChanged(DataStore ds)
 		{
-			OnDataChanged(ds != null ? ds.GetValue(dataPath_) : (object)null);
+			OnDataChanged(ds != null ? ds.GetValue(dataPath_) : null);
 		}
 
 		public virtual void OnDataChanged(object data)
